@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.ComponentModel;
 
-using EsaSoftware.Framework.System.SqlUtil;
 
 namespace SetupDatabase {
     public partial class frmMain : System.Windows.Forms.Form {

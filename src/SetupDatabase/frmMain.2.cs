@@ -9,9 +9,7 @@ using System.Threading.Tasks;
 
 using System.Xml.XPath;
 
-using SetupXMLEasyLook;
 
-using MSXML2;
 using Program = SetupDatabase.Program;
 
 using Microsoft.Win32;
@@ -24,7 +22,7 @@ namespace SetupDatabase
     public partial class frmMain : System.Windows.Forms.Form
     {
 
-        private void AfterSwitchFromConnectDB2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromConnectDB2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             bool bEnableUserLogin = true;
             if (cmbDBServer.Text.Length == 0)
@@ -176,27 +174,27 @@ namespace SetupDatabase
             }
         }
 
-        private void AfterSwitchFromDatabaseSys2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromDatabaseSys2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             OleDbConnection conn = new OleDbConnection();
             string strError = string.Empty;
-            if (this.bPopolaDatabaseALRILIXSession)
+            if (this.bPopolaDatabaseESASession)
             {
-                this.PopolaDatabaseALRILIXSession();
-                this.PopolaDatabaseALRILIXFramework();
+                this.PopolaDatabaseESASession();
+                this.PopolaDatabaseESAFramework();
             }
             if (this.bPopolaDatabaseESYS)
             {
                 Cursor.Current = Cursors.WaitCursor;
                 this.txtDatabaseESESSIONI.Text = GetDBESessioni();
-                if (!SqlUtil.ConnectSQLServer(out conn, Options.Server, Options.User, Options.Password, Options.BWinAut, out strError))
+                if (!SqlUtil.ConnectSQLServer(ref conn, Options.Server, Options.User, Options.Password, Options.BWinAut, ref strError))
                 {
                     SqlUtil.DisconnectSQLServer(ref conn);
                     System.Windows.Forms.MessageBox.Show(string.Format("Errore durante la connessione al server:\r\n\r\n{0}", strError), Program.MESSAGE_CAPTION, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                     Cursor.Current = Cursors.Default;
                     return;
                 }
-                if ((this.tipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.StandAlone) && SqlUtil.ExistDatabase(conn, GetDBESessioni()))
+                if ((this.tipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE) && SqlUtil.ExistDatabase(conn, GetDBESessioni()))
                 {
                     this.PopolaDatabaseESYS(conn, GetDBESessioni());
                 }
@@ -204,20 +202,20 @@ namespace SetupDatabase
                 {
                     this.cmbLicenziatarioE.Items.Clear();
                 }
-                this.PopolaDatabaseALRILIXFramework();
+                this.PopolaDatabaseESAFramework();
                 SqlUtil.DisconnectSQLServer(ref conn);
                 this.bPopolaDatabaseESYS = false;
                 Cursor.Current = Cursors.Default;
             }
         }
 
-        private void AfterSwitchFromDatabase2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromDatabase2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             OleDbConnection conn = new OleDbConnection();
             string strError = string.Empty;
 
             Cursor.Current = Cursors.WaitCursor;
-            if (!SqlUtil.ConnectSQLServer(out conn, this.strCurrentServer, Options.User, Options.Password, Options.BWinAut, out strError))
+            if (!SqlUtil.ConnectSQLServer(ref conn, this.strCurrentServer, Options.User, Options.Password, Options.BWinAut, ref strError))
             {
                 SqlUtil.DisconnectSQLServer(ref conn);
                 System.Windows.Forms.MessageBox.Show(string.Format("Errore durante la connessione al server:\r\n\r\n{0}", strError), Program.MESSAGE_CAPTION, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -284,7 +282,7 @@ namespace SetupDatabase
                 btnCompanyCopy.Visible = false;
                 btnConfigPowerMES.Visible = false;
             }
-            if (SqlUtil.ExistDatabase(conn, cmbALRILIXFramework.Text))
+            if (SqlUtil.ExistDatabase(conn, cmbESAFramework.Text))
             {
                 if (this.bPopolaDatabaseApp)
                 {
@@ -294,18 +292,18 @@ namespace SetupDatabase
                     }
                     if (this.rbTipoInstESIGIP.Checked)
                     {
-                        this.PopolaDatabaseApplicativiFromCompanies(conn, this.cmbALRILIXFramework.Text, this.currentDBSistema, out strError);
+                        this.PopolaDatabaseApplicativiFromCompanies(conn, this.cmbESAFramework.Text, this.currentDBSistema, ref strError);
                     }
                     else
                     {
-                        this.PopolaDatabaseApplicativi(conn, this.cmbALRILIXFramework.Text, this.currentDBSistema, out strError);
+                        this.PopolaDatabaseApplicativi(conn, this.cmbESAFramework.Text, this.currentDBSistema, ref strError);
                         if (this.rbTipoInstEFISCALI.Checked || this.rbTipoInstCom.Checked)
                         {
                             this.ImportaDBEFISCALIVer01();
                         }
                     }
                     this.bPopolaDatabaseApp = false;
-                    this.strPrevDBAlrilixFramework = this.cmbALRILIXFramework.Text;
+                    this.strPrevDBEsaFramework = this.cmbESAFramework.Text;
                 }
             }
             else
@@ -317,7 +315,7 @@ namespace SetupDatabase
 
                     if (this.cmbLicenziatarioE.SelectedItem != null)
                     {
-                        this.PopolaComboAziendeE(conn, (this.cmbLicenziatarioE.SelectedItem as frmMain.ComboItemLicenziatario).DBSistema, out strError);
+                        this.PopolaComboAziendeE(conn, (this.cmbLicenziatarioE.SelectedItem as frmMain.ComboItemLicenziatario).DBSistema, ref strError);
                     }
                     if (this.rbTipoInstESIGIP.Checked || this.rbTipoInstCom.Checked)
                     {
@@ -387,7 +385,7 @@ namespace SetupDatabase
                         }
                     }
                     this.bPopolaDatabaseApp = false;
-                    this.strPrevDBAlrilixFramework = this.cmbALRILIXFramework.Text;
+                    this.strPrevDBEsaFramework = this.cmbESAFramework.Text;
                 }
             }
             SqlUtil.DisconnectSQLServer(ref conn);
@@ -442,7 +440,7 @@ namespace SetupDatabase
             if ((((int)(100F * value)) > 0) && (((int)(100F * value)) <= 100)) prgBar.Value = (int)(100F * value);
         }
 
-        private void AfterSwitchFromProgress2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromProgress2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             wizardSetup.NextEnabled = false;
             wizardSetup.BackEnabled = false;
@@ -453,8 +451,8 @@ namespace SetupDatabase
 
 
             var comboItemLicenziatario = (cmbLicenziatarioE.SelectedItem as frmMain.ComboItemLicenziatario);
-            var dbSession = cmbALRILIXSession.Text;
-            var dbFramework = cmbALRILIXFramework.Text;
+            var dbSession = cmbESASession.Text;
+            var dbFramework = cmbESAFramework.Text;
             var tipoInstESIGIP = rbTipoInstESIGIP.Checked;
             var webServiceServerName = txtWebServiceServerName.Text;
             var tipoInstEFISCALI = rbTipoInstEFISCALI.Checked;
@@ -504,11 +502,11 @@ namespace SetupDatabase
             {
                 OleDbConnection conn = new OleDbConnection();
                 string strErr = string.Empty;
-                if (VerifyServerDatabase(out conn, "TestDatabase", out strErr))
+                if (VerifyServerDatabase(ref conn, "TestDatabase", ref strErr))
                 {
                     if (SqlUtil.ExistDatabase(conn, dbSession))
                     {
-                        string DatabaseVersion = SqlUtil.GetDatabaseVersion(this.strCurrentServer, dbSession, Program.TipoDatabase.ALRILIXSession, this.Options);
+                        string DatabaseVersion = SqlUtil.GetDatabaseVersion(this.strCurrentServer, dbSession, Program.TipoDatabase.ESASession, this.Options);
                         if
                         (
                             (DatabaseVersion.Length == 11 && String.Compare(DatabaseVersion, "03.02.00.00") <= 0) ||
@@ -520,8 +518,8 @@ namespace SetupDatabase
                             {
                                 string databaseAppl = row.Cells["colDatabaseAppl"].Value.ToString();
                                 string tipoDB = row.Cells["colTipoDB"].Value.ToString();
-                                ModificaDatieFiscali(dbSession, Program.TipoDatabase.ALRILIXSession, databaseAppl, tipoDB, "03.03.08.00");
-                                ModificaDatieFiscali(dbFramework, Program.TipoDatabase.ALRILIXFramework, databaseAppl, tipoDB, "03.03.08.00");
+                                ModificaDatieFiscali(dbSession, Program.TipoDatabase.ESASession, databaseAppl, tipoDB, "03.03.08.00");
+                                ModificaDatieFiscali(dbFramework, Program.TipoDatabase.ESAFramework, databaseAppl, tipoDB, "03.03.08.00");
                             }
                             // cancello le info di aliquote ecc
                             CancellaDatieFiscali();
@@ -545,8 +543,8 @@ namespace SetupDatabase
             }
             if (bUpdateDatabaseCompany)
             {
-                CreaAggiornaDatabase(dbSession, Program.TipoDatabase.ALRILIXSession);
-                CreaAggiornaDatabase(dbFramework, Program.TipoDatabase.ALRILIXFramework);
+                CreaAggiornaDatabase(dbSession, Program.TipoDatabase.ESASession);
+                CreaAggiornaDatabase(dbFramework, Program.TipoDatabase.ESAFramework);
             }
             int nTipoDB = 0;
             foreach (DataGridViewRow row in dgvApplication.Rows)
@@ -633,7 +631,7 @@ namespace SetupDatabase
                 {
                     OleDbConnection conn = new OleDbConnection();
                     string strErr = string.Empty;
-                    if (VerifyServerDatabase(out conn, "TestDatabase", out strErr))
+                    if (VerifyServerDatabase(ref conn, "TestDatabase", ref strErr))
                     {
                         if (SqlUtil.GetSQLServerVersionMajor(conn) >= 11)
                         {
@@ -656,7 +654,7 @@ namespace SetupDatabase
                     }
 
                     // popolare il file di configurazione
-                    PopolaOrtemsIni(this.strCurrentDatabaseALRILIXFramework);
+                    PopolaOrtemsIni(this.strCurrentDatabaseESAFramework);
                 }
                 if (nTipoDB == 0)
                 {
@@ -673,7 +671,7 @@ namespace SetupDatabase
             }
             else if (tipoInstEFISCALI)
             {
-                WriteApplicationConfigEFISCALI(this.strCurrentServer, this.strCurrentDatabaseALRILIXSession);
+                WriteApplicationConfigEFISCALI(this.strCurrentServer, this.strCurrentDatabaseESASession);
             }
         }
 
@@ -699,7 +697,7 @@ namespace SetupDatabase
                     writeWebServiceInfo = true;
                 }
                 StrWebServiceServer = webServiceServerName;
-                this.strWebServiceALRILIXSession = strCurrentDatabaseALRILIXSession;
+                this.strWebServiceESASession = strCurrentDatabaseESASession;
                 this.strWebServiceCodLicenziatario = strCurrentCodLicenziatario;
                 this.strWebServiceCodAzienda = strCurrentCodCompany;
 

@@ -5,8 +5,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Data.OleDb;
 using System.Windows.Forms;
-using Framework.System;
-using Framework.System.Tipi.DiagnosticLogging;
 using SetupDatabase.UI;
 
 namespace SetupDatabase
@@ -155,7 +153,7 @@ namespace SetupDatabase
 				itemNode.SetAttribute("licenziatario", strCurrentCodLicenziatario);
 				itemNode.SetAttribute("ServerDB", strCurrentServer);
 				itemNode.SetAttribute("webServer", this.txtWebServiceServerName.Text);
-				itemNode.SetAttribute("session", strCurrentDatabaseALRILIXSession );
+				itemNode.SetAttribute("session", strCurrentDatabaseESASession );
 				itemNode.SetAttribute("chkServerJob", chkServerJob.ToString());
 				itemNode.SetAttribute("chkBackGround", chkBackGround.ToString());
 				itemNode.SetAttribute("chkLogistica", chkLogistica.ToString());
@@ -363,13 +361,13 @@ namespace SetupDatabase
 				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 				return;
 			}
-			bool esisteDB = SqlUtil.ExistDatabase(conn, this.cmbALRILIXFramework.Text);
+			bool esisteDB = SqlUtil.ExistDatabase(conn, this.cmbESAFramework.Text);
 			if (esisteDB)
 			{
-				frmDuplicationOptions frmDupOpt = new frmDuplicationOptions(conn, this.cmbALRILIXFramework.Text, this.currentDBSistema, this.Options.PathESigip, this.checkOrtems.Checked);
+				frmDuplicationCompany frmDupOpt = new frmDuplicationCompany(conn, this.cmbESAFramework.Text, this.currentDBSistema, this.Options.PathESigip, this.checkOrtems.Checked);
 				frmDupOpt.ShowDialog();
 				//aggiorno la lista DatabaseApplicativi in configurazione
-				PopolaDatabaseApplicativiFromCompanies(conn, this.cmbALRILIXFramework.Text, this.currentDBSistema, ref strMessErr);
+				PopolaDatabaseApplicativiFromCompanies(conn, this.cmbESAFramework.Text, this.currentDBSistema, ref strMessErr);
 			}
 			else
 			{

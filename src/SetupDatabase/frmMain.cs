@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using AlrilixWizControls;
 using System.Xml.Serialization;
 
 namespace SetupDatabase
@@ -42,7 +41,7 @@ namespace SetupDatabase
         }
        
 
-        private void BeforeSwitchFromDatabaseAppNext(AlrilixWizard.Controls.Wizard.BeforeSwitchPagesEventArgs e)
+        private void BeforeSwitchFromDatabaseAppNext(EsaWizard.Controls.Wizard.BeforeSwitchPagesEventArgs e)
         {
             string strErr = string.Empty;
             System.Data.OleDb.OleDbConnection con = new System.Data.OleDb.OleDbConnection();
@@ -467,9 +466,9 @@ namespace SetupDatabase
             return bOK;
         }
 
-        private void wizardSetup_AfterSwitchPages(object sender, AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void wizardSetup_AfterSwitchPages(object sender, EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
-            AlrilixWizard.Controls.WizardPage pageNext = wizardSetup.Pages[e.NewIndex];
+            EsaWizard.Controls.WizardPage pageNext = wizardSetup.Pages[e.NewIndex];
             //Versione DedicataESIGIPClientOrtems--> salta pagina tipoInstesigip
             if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems && e.NewIndex < e.OldIndex)
             {
@@ -500,11 +499,11 @@ namespace SetupDatabase
             if (pageNext == pageFinish)            {                AfterSwitchFromFinish2Next(e);            }
         }
 
-        private void AfterSwitchFromWelcome(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromWelcome(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
         }
 
-        private void AfterSwitchFromTipoInstallazione2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromTipoInstallazione2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             //controllo se si è andati prima indietro,poichè non è stato ancora selezionato il tipo installazione e e poi avanti e quindi si ripete l'operazione della pagina tipoistallazione
             if (!rbTipoInstCom.Checked && !rbTipoInstESIGIP.Checked && !rbTipoInstEFISCALI.Checked)
@@ -533,7 +532,7 @@ namespace SetupDatabase
             }
         }
 
-        private void AfterSwitchFromTipoIntegrazione2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromTipoIntegrazione2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             if (rbTipoInstESIGIP.Checked)
             {
@@ -588,7 +587,7 @@ namespace SetupDatabase
             }
         }
 
-        private void AfterSwitchFromTipoIntegrazione2Previous(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromTipoIntegrazione2Previous(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             if (!rbTipoInstESIGIP.Checked && !rbTipoInstEFISCALI.Checked)
             {
@@ -596,7 +595,7 @@ namespace SetupDatabase
             }
         }
 
-        private void AfterSwitchFromDirectory2Next(AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
+        private void AfterSwitchFromDirectory2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             if (txtDirScript.Text.Length == 0)
                 txtDirScript.Text = Options.PathScript;

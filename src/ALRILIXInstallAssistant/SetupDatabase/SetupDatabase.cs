@@ -520,7 +520,7 @@ namespace SetupDatabase
                 TryExecuteNonQuery(cmd, "exec sp_change_users_login 'update_one', '" + Program.LOGIN_USER + "', '" + Program.LOGIN_USER + "'");
             }
 
-            if (strTipoDatabase == Program.TipoDatabase.ALRILIXSession)
+            if (strTipoDatabase == Program.TipoDatabase.ESASession)
             {
                 TryExecuteNonQuery(cmd, "grant select on FW_Licensors to " + Program.LOGIN_USER);
                 TryExecuteNonQuery(cmd, "grant select on FW_UserLicensor to " + Program.LOGIN_USER);
@@ -532,7 +532,7 @@ namespace SetupDatabase
                 GrantPermissionToLoginUserOnGdprTables(cmd);
             }
 
-            if (strTipoDatabase == Program.TipoDatabase.ALRILIXFramework)
+            if (strTipoDatabase == Program.TipoDatabase.ESAFramework)
             {
                 TryExecuteNonQuery(cmd, "grant select on FW_Companies to " + Program.LOGIN_USER);
                 TryExecuteNonQuery(cmd, "grant select on FW_UsersCompanies to " + Program.LOGIN_USER);
@@ -914,7 +914,7 @@ namespace SetupDatabase
 
         private static string ReFactorBadReleaseFormat(string strCurrentRelease, string strTipoDatabase)
         {
-            if (strTipoDatabase.CompareTo(Program.DefaultDatabaseALRILIXFramework) == 0)
+            if (strTipoDatabase.CompareTo(Program.DefaultDatabaseESAFramework) == 0)
             {
                 if ((strCurrentRelease.CompareTo("03.0.0.0") == 0) || (strCurrentRelease.CompareTo("3.0.0.0") == 0))
                     strCurrentRelease = "03.00.00.00";
@@ -932,7 +932,7 @@ namespace SetupDatabase
                                     strCurrentRelease = "04.03.00.00";
             }
 
-            if (strTipoDatabase.CompareTo(Program.DefaultDatabaseALRILIXSession) == 0)
+            if (strTipoDatabase.CompareTo(Program.DefaultDatabaseESASession) == 0)
             {
                 if ((strCurrentRelease.CompareTo("03.0.0.0") == 0) || (strCurrentRelease.CompareTo("3.0.0.0") == 0))
                     strCurrentRelease = "03.00.00.00";
@@ -1015,9 +1015,9 @@ namespace SetupDatabase
                 cmd.CommandTimeout = 0;
 
                 // Estrapolo release
-                if (strTipoDatabase == Program.TipoDatabase.ALRILIXSession)
+                if (strTipoDatabase == Program.TipoDatabase.ESASession)
                     cmd.CommandText = "select max(version) Release from FW_SESSION_VERSION where len(version) > 0 ";
-                else if (strTipoDatabase == Program.TipoDatabase.ALRILIXFramework)
+                else if (strTipoDatabase == Program.TipoDatabase.ESAFramework)
                     cmd.CommandText = "select max(version) Release from FW_VERSION where len(version) > 0 ";
                 else if (strTipoDatabase == Program.TipoDatabase.eSYS)
                     cmd.CommandText = "select max(num_versione) Release from TS_VERSIONE ";

@@ -5,15 +5,8 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
 
-using EsaWizControls;
 
 using EsaSoftware.Framework.Configurations;
-using EsaSoftware.Framework.Data;
-using EsaSoftware.Framework.Data.Database;
-using EsaSoftware.Framework.Interfaces;
-using EsaSoftware.Framework.Security.SecurityManager;
-using EsaSoftware.Framework.Utility;
-using EsaSoftware.Framework.Security;
 
 namespace SetupDatabase
 {

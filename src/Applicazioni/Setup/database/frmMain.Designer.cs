@@ -12,8 +12,8 @@ namespace SetupDatabase
 			this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
 			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
 			this.btnPopolaSQLServerInst = new System.Windows.Forms.Button();
-			this.wizardSetup = new AlrilixWizard.Controls.Wizard();
-			this.pageDatabaseApp = new AlrilixWizard.Controls.WizardPage();
+			this.wizardSetup = new EsaWizard.Controls.Wizard();
+			this.pageDatabaseApp = new EsaWizard.Controls.WizardPage();
 			this.btnConfigPowerMES = new System.Windows.Forms.Button();
 			this.btnCompanyCopy = new System.Windows.Forms.Button();
 			this.txtUserPswEWorks = new System.Windows.Forms.TextBox();
@@ -47,13 +47,13 @@ namespace SetupDatabase
 			this.colWebService = new System.Windows.Forms.DataGridViewCheckBoxColumn();
 			this.colBackground = new System.Windows.Forms.DataGridViewCheckBoxColumn();
 			this.colLogistica = new System.Windows.Forms.DataGridViewCheckBoxColumn();
-			this.pageDatabaseSys = new AlrilixWizard.Controls.WizardPage();
+			this.pageDatabaseSys = new EsaWizard.Controls.WizardPage();
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.groupBox5 = new System.Windows.Forms.GroupBox();
-			this.btnNewALRILIXSession = new System.Windows.Forms.Button();
-			this.btnNewALRILIXFramework = new System.Windows.Forms.Button();
-			this.cmbALRILIXFramework = new System.Windows.Forms.ComboBox();
-			this.cmbALRILIXSession = new System.Windows.Forms.ComboBox();
+			this.btnNewESASession = new System.Windows.Forms.Button();
+			this.btnNewESAFramework = new System.Windows.Forms.Button();
+			this.cmbESAFramework = new System.Windows.Forms.ComboBox();
+			this.cmbESASession = new System.Windows.Forms.ComboBox();
 			this.label4 = new System.Windows.Forms.Label();
 			this.label6 = new System.Windows.Forms.Label();
 			this.gbLinkE = new System.Windows.Forms.GroupBox();
@@ -65,7 +65,7 @@ namespace SetupDatabase
 			this.label5 = new System.Windows.Forms.Label();
 			this.textBox1 = new System.Windows.Forms.TextBox();
 			this.comboBox1 = new System.Windows.Forms.ComboBox();
-			this.pageConnectDB = new AlrilixWizard.Controls.WizardPage();
+			this.pageConnectDB = new EsaWizard.Controls.WizardPage();
 			this.labInstMSDEInfo = new System.Windows.Forms.Label();
 			this.cmdInstallaMSDE = new System.Windows.Forms.Button();
 			this.groupBox3 = new System.Windows.Forms.GroupBox();
@@ -76,7 +76,7 @@ namespace SetupDatabase
 			this.cbWinAut = new System.Windows.Forms.CheckBox();
 			this.cmbDBServer = new System.Windows.Forms.ComboBox();
 			this.label1 = new System.Windows.Forms.Label();
-			this.pageDirectory = new AlrilixWizard.Controls.WizardPage();
+			this.pageDirectory = new EsaWizard.Controls.WizardPage();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.txtDirScript = new System.Windows.Forms.TextBox();
 			this.btnBrowseDirTemp = new System.Windows.Forms.Button();
@@ -84,11 +84,11 @@ namespace SetupDatabase
 			this.btnBrowseDirScript = new System.Windows.Forms.Button();
 			this.label8 = new System.Windows.Forms.Label();
 			this.txtDirTemp = new System.Windows.Forms.TextBox();
-			this.pageTipoIntegrazioneEFiscali = new AlrilixWizard.Controls.WizardPage();
+			this.pageTipoIntegrazioneEFiscali = new EsaWizard.Controls.WizardPage();
 			this.groupOptionsTipoIntegrazioneEFiscali = new System.Windows.Forms.GroupBox();
 			this.rbIntegratoConEEFiscali = new System.Windows.Forms.RadioButton();
 			this.rbStandAloneEFiscali = new System.Windows.Forms.RadioButton();
-			this.pageTipoIntegrazioneESigip = new AlrilixWizard.Controls.WizardPage();
+			this.pageTipoIntegrazioneESigip = new EsaWizard.Controls.WizardPage();
 			this.labelPath = new System.Windows.Forms.Label();
 			this.groupOptions = new System.Windows.Forms.GroupBox();
 			this.checkOrtems = new System.Windows.Forms.CheckBox();
@@ -96,22 +96,22 @@ namespace SetupDatabase
 			this.rbMetropolis = new System.Windows.Forms.RadioButton();
 			this.rbIntegratoConE = new System.Windows.Forms.RadioButton();
 			this.rbStandAlone = new System.Windows.Forms.RadioButton();
-			this.pageTipoInstallazione = new AlrilixWizard.Controls.WizardPage();
+			this.pageTipoInstallazione = new EsaWizard.Controls.WizardPage();
 			this.groupBox4 = new System.Windows.Forms.GroupBox();
 			this.rbTipoInstESIGIP = new System.Windows.Forms.RadioButton();
 			this.rbTipoInstEFISCALI = new System.Windows.Forms.RadioButton();
 			this.rbTipoInstCom = new System.Windows.Forms.RadioButton();
-			this.pageWelcome = new AlrilixWizard.Controls.WizardPage();
-			this.pageFinish = new AlrilixWizard.Controls.WizardPage();
+			this.pageWelcome = new EsaWizard.Controls.WizardPage();
+			this.pageFinish = new EsaWizard.Controls.WizardPage();
 			this.labEsito = new System.Windows.Forms.Label();
-			this.pageProgress = new AlrilixWizard.Controls.WizardPage();
+			this.pageProgress = new EsaWizard.Controls.WizardPage();
 			this.label12 = new System.Windows.Forms.Label();
 			this.txtPerc = new System.Windows.Forms.TextBox();
 			this.label11 = new System.Windows.Forms.Label();
 			this.prgBarMain = new System.Windows.Forms.ProgressBar();
 			this.prgBar = new System.Windows.Forms.ProgressBar();
 			this.labelProgress = new System.Windows.Forms.Label();
-			this.pageCheck = new AlrilixWizard.Controls.WizardPage();
+			this.pageCheck = new EsaWizard.Controls.WizardPage();
 			this.labelPlaceholder = new System.Windows.Forms.Label();
 			this.txtUserPswPowerMES = new System.Windows.Forms.TextBox();
 			this.txtUserNamePowerMES = new System.Windows.Forms.TextBox();
@@ -178,7 +178,7 @@ namespace SetupDatabase
 			this.wizardSetup.HeaderImage = ((System.Drawing.Image)(resources.GetObject("wizardSetup.HeaderImage")));
 			this.wizardSetup.Location = new System.Drawing.Point(0, 0);
 			this.wizardSetup.Name = "wizardSetup";
-			this.wizardSetup.Pages.AddRange(new AlrilixWizard.Controls.WizardPage[] {
+			this.wizardSetup.Pages.AddRange(new EsaWizard.Controls.WizardPage[] {
             this.pageWelcome,
             this.pageTipoInstallazione,
             this.pageTipoIntegrazioneESigip,
@@ -193,8 +193,8 @@ namespace SetupDatabase
 			this.wizardSetup.Size = new System.Drawing.Size(809, 370);
 			this.wizardSetup.TabIndex = 0;
 			this.wizardSetup.WelcomeImage = ((System.Drawing.Image)(resources.GetObject("wizardSetup.WelcomeImage")));
-			this.wizardSetup.BeforeSwitchPages += new AlrilixWizard.Controls.Wizard.BeforeSwitchPagesEventHandler(this.wizardSetup_BeforeSwitchPages);
-			this.wizardSetup.AfterSwitchPages += new AlrilixWizard.Controls.Wizard.AfterSwitchPagesEventHandler(this.wizardSetup_AfterSwitchPages);
+			this.wizardSetup.BeforeSwitchPages += new EsaWizard.Controls.Wizard.BeforeSwitchPagesEventHandler(this.wizardSetup_BeforeSwitchPages);
+			this.wizardSetup.AfterSwitchPages += new EsaWizard.Controls.Wizard.AfterSwitchPagesEventHandler(this.wizardSetup_AfterSwitchPages);
 			this.wizardSetup.Finish += new System.EventHandler(this.wizardSetup_Finish);
 			// 
 			// pageDatabaseApp
@@ -532,8 +532,8 @@ namespace SetupDatabase
 			// groupBox2
 			// 
 			this.groupBox2.Controls.Add(this.groupBox5);
-			this.groupBox2.Controls.Add(this.cmbALRILIXFramework);
-			this.groupBox2.Controls.Add(this.cmbALRILIXSession);
+			this.groupBox2.Controls.Add(this.cmbESAFramework);
+			this.groupBox2.Controls.Add(this.cmbESASession);
 			this.groupBox2.Controls.Add(this.label4);
 			this.groupBox2.Controls.Add(this.label6);
 			this.groupBox2.Location = new System.Drawing.Point(12, 75);
@@ -545,8 +545,8 @@ namespace SetupDatabase
 			// 
 			// groupBox5
 			// 
-			this.groupBox5.Controls.Add(this.btnNewALRILIXSession);
-			this.groupBox5.Controls.Add(this.btnNewALRILIXFramework);
+			this.groupBox5.Controls.Add(this.btnNewESASession);
+			this.groupBox5.Controls.Add(this.btnNewESAFramework);
 			this.groupBox5.Location = new System.Drawing.Point(483, 0);
 			this.groupBox5.Name = "groupBox5";
 			this.groupBox5.Size = new System.Drawing.Size(154, 118);
@@ -554,45 +554,45 @@ namespace SetupDatabase
 			this.groupBox5.TabStop = false;
 			this.groupBox5.Text = "Opzioni avanzate";
 			// 
-			// btnNewALRILIXSession
+			// btnNewESASession
 			// 
-			this.btnNewALRILIXSession.Location = new System.Drawing.Point(6, 31);
-			this.btnNewALRILIXSession.Name = "btnNewALRILIXSession";
-			this.btnNewALRILIXSession.Size = new System.Drawing.Size(142, 23);
-			this.btnNewALRILIXSession.TabIndex = 17;
-			this.btnNewALRILIXSession.Text = "Nuovo ALRILIXSession...";
-			this.btnNewALRILIXSession.UseVisualStyleBackColor = true;
-			this.btnNewALRILIXSession.Click += new System.EventHandler(this.btnNewALRILIXSession_Click);
+			this.btnNewESASession.Location = new System.Drawing.Point(6, 31);
+			this.btnNewESASession.Name = "btnNewESASession";
+			this.btnNewESASession.Size = new System.Drawing.Size(142, 23);
+			this.btnNewESASession.TabIndex = 17;
+			this.btnNewESASession.Text = "Nuovo ALRILIXSession...";
+			this.btnNewESASession.UseVisualStyleBackColor = true;
+			this.btnNewESASession.Click += new System.EventHandler(this.btnNewESASession_Click);
 			// 
-			// btnNewALRILIXFramework
+			// btnNewESAFramework
 			// 
-			this.btnNewALRILIXFramework.Location = new System.Drawing.Point(6, 57);
-			this.btnNewALRILIXFramework.Name = "btnNewALRILIXFramework";
-			this.btnNewALRILIXFramework.Size = new System.Drawing.Size(142, 23);
-			this.btnNewALRILIXFramework.TabIndex = 19;
-			this.btnNewALRILIXFramework.Text = "Nuovo ALRILIXFramework...";
-			this.btnNewALRILIXFramework.UseVisualStyleBackColor = true;
-			this.btnNewALRILIXFramework.Click += new System.EventHandler(this.btnNewALRILIXFramework_Click);
+			this.btnNewESAFramework.Location = new System.Drawing.Point(6, 57);
+			this.btnNewESAFramework.Name = "btnNewESAFramework";
+			this.btnNewESAFramework.Size = new System.Drawing.Size(142, 23);
+			this.btnNewESAFramework.TabIndex = 19;
+			this.btnNewESAFramework.Text = "Nuovo ALRILIXFramework...";
+			this.btnNewESAFramework.UseVisualStyleBackColor = true;
+			this.btnNewESAFramework.Click += new System.EventHandler(this.btnNewESAFramework_Click);
 			// 
-			// cmbALRILIXFramework
+			// cmbESAFramework
 			// 
-			this.cmbALRILIXFramework.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.cmbALRILIXFramework.FormattingEnabled = true;
-			this.cmbALRILIXFramework.Location = new System.Drawing.Point(155, 59);
-			this.cmbALRILIXFramework.Name = "cmbALRILIXFramework";
-			this.cmbALRILIXFramework.Size = new System.Drawing.Size(322, 21);
-			this.cmbALRILIXFramework.TabIndex = 18;
-			this.cmbALRILIXFramework.SelectedIndexChanged += new System.EventHandler(this.cmbALRILIXFramework_SelectedIndexChanged);
+			this.cmbESAFramework.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.cmbESAFramework.FormattingEnabled = true;
+			this.cmbESAFramework.Location = new System.Drawing.Point(155, 59);
+			this.cmbESAFramework.Name = "cmbESAFramework";
+			this.cmbESAFramework.Size = new System.Drawing.Size(322, 21);
+			this.cmbESAFramework.TabIndex = 18;
+			this.cmbESAFramework.SelectedIndexChanged += new System.EventHandler(this.cmbESAFramework_SelectedIndexChanged);
 			// 
-			// cmbALRILIXSession
+			// cmbESASession
 			// 
-			this.cmbALRILIXSession.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.cmbALRILIXSession.FormattingEnabled = true;
-			this.cmbALRILIXSession.Location = new System.Drawing.Point(155, 33);
-			this.cmbALRILIXSession.Name = "cmbALRILIXSession";
-			this.cmbALRILIXSession.Size = new System.Drawing.Size(322, 21);
-			this.cmbALRILIXSession.TabIndex = 16;
-			this.cmbALRILIXSession.SelectedIndexChanged += new System.EventHandler(this.cmbALRILIXSession_SelectedIndexChanged);
+			this.cmbESASession.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.cmbESASession.FormattingEnabled = true;
+			this.cmbESASession.Location = new System.Drawing.Point(155, 33);
+			this.cmbESASession.Name = "cmbESASession";
+			this.cmbESASession.Size = new System.Drawing.Size(322, 21);
+			this.cmbESASession.TabIndex = 16;
+			this.cmbESASession.SelectedIndexChanged += new System.EventHandler(this.cmbESASession_SelectedIndexChanged);
 			// 
 			// label4
 			// 
@@ -1089,7 +1089,7 @@ namespace SetupDatabase
 			this.pageWelcome.Location = new System.Drawing.Point(0, 0);
 			this.pageWelcome.Name = "pageWelcome";
 			this.pageWelcome.Size = new System.Drawing.Size(809, 322);
-			this.pageWelcome.Style = AlrilixWizard.Controls.WizardPageStyle.Welcome;
+			this.pageWelcome.Style = EsaWizard.Controls.WizardPageStyle.Welcome;
 			this.pageWelcome.TabIndex = 10;
 			this.pageWelcome.Tag = "";
 			this.pageWelcome.Title = "Benvenuti nel programma di setup del database ";
@@ -1101,7 +1101,7 @@ namespace SetupDatabase
 			this.pageFinish.Location = new System.Drawing.Point(0, 0);
 			this.pageFinish.Name = "pageFinish";
 			this.pageFinish.Size = new System.Drawing.Size(809, 322);
-			this.pageFinish.Style = AlrilixWizard.Controls.WizardPageStyle.Finish;
+			this.pageFinish.Style = EsaWizard.Controls.WizardPageStyle.Finish;
 			this.pageFinish.TabIndex = 12;
 			this.pageFinish.Title = "Setup database ha terminato l\'installazione";
 			// 

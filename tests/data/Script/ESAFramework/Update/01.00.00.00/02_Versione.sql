@@ -1,0 +1,3 @@
+-- Registrazione release
+IF NOT EXISTS (SELECT 1 FROM FW_VERSION WHERE version = '01.00.00.00') INSERT INTO FW_VERSION (version) VALUES ('01.00.00.00')
+GO

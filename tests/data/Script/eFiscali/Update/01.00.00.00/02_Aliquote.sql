@@ -1,0 +1,7 @@
+-- eFiscali 01.00.00.00: ricarica aliquote IVA
+DELETE FROM Aliquote
+GO
+INSERT INTO Aliquote (Codice, Descrizione, Percentuale) VALUES ('22', 'Aliquota ordinaria', 22)
+INSERT INTO Aliquote (Codice, Descrizione, Percentuale) VALUES ('10', 'Aliquota ridotta', 10)
+INSERT INTO Aliquote (Codice, Descrizione, Percentuale) VALUES ('4', 'Aliquota minima', 4)
+GO
