@@ -618,7 +618,7 @@ namespace SetupDatabase
 		bool ManageVersionToUpgrade(string strDBVersion, string strTipoDatabase)
 		{
 			var scriptPath = SqlUtil.GetScriptDirectories(Options.PathScript, strTipoDatabase, "Update", strDBVersion, false);
-			if (scriptPath != null && scriptPath.Length > 0 && string.CompareOrdinal(scriptPath[scriptPath.Length - 1], strDBVersion) > 0)
+			if (scriptPath != null && scriptPath.Length > 0 && string.CompareOrdinal(System.IO.Path.GetFileName(scriptPath[scriptPath.Length - 1]), strDBVersion) > 0)
 				return true;
 			return string.IsNullOrEmpty(strDBVersion);
 		}

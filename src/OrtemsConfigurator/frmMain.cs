@@ -408,7 +408,7 @@ namespace SetupDatabase {
 			colTipoDB.DataSource = source;
 			colTipoDB.ValueMember = "Key";
 			colTipoDB.DisplayMember = "Value";
-			foreach (object o in cbCol.Items) {
+			foreach (object o in source) {
 				if (o.ToString().CompareTo(strValue) != 0) {
 					cell.Value = strValue;
 					break;

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SetupDatabase.Tests
+{
+	/// <summary>Integrazione con E/, utente unico e duplicazione azienda.</summary>
+	public class Aziende
+	{
+		static string[] Voci(ComboBox cmb) { return cmb.Items.Cast<object>().Select(i => i.ToString()).ToArray(); }
+
+		[Fact]
+		public void Integrato_con_E_utente_unico_licenziatario_aziende_E_e_collegamento()
+		{
+			Ambiente a = new Ambiente();
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseSys(a, integratoE: true);
+				s.Clic("bntUteUnico");
+				Assert.StartsWith("Errore in abilitazione utente unico di database. Motivo:", s.Messaggi.Last());
+			}
+			a.CreaDatabaseE();
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, integratoE: true, suDatabaseSys: sys =>
+				{
+					Assert.Equal("eSESSIONI", sys.Get<TextBox>("txtDatabaseESESSIONI").Text);
+					Assert.Equal("LICENZIATARIO_BASE (Server: SRVTEST Sistema: eSYS Ver: 09.05.00.00)", sys.Get<ComboBox>("cmbLicenziatarioE").SelectedItem.ToString());
+					Assert.StartsWith("Attenzione, si sta tentando di installare E/Manufacturing integrato ad E/ ", sys.Avanti());
+					Assert.Same(sys.Pagina("pageDatabaseSys"), sys.W.SelectedPage);
+					sys.Clic("bntUteUnico");
+					sys.Clic("bntUteUnico");
+					Assert.StartsWith("Abilitazione utente unico DB su e/ avvenuta con successo.", sys.Messaggi.Last());
+					Assert.Equal("1", a.Valore("eSESSIONI", "select count(1) from TS_PARAMETRI_GLOBALI where cod_parametro = 'flg_utenteunico_db' and des_valore = '1'"));
+				});
+				Assert.Equal(new[] { "AZ01 - Azienda uno", "AZ02 - Azienda due" }, s.Get<DataGridViewComboBoxColumn>("colAziendaE").Items.Cast<object>().Select(i => i.ToString()));
+				DataGridViewRow row = s.NuovaAzienda("AZ1", "DBAZ1");
+				Assert.Equal("Specificare il collegamento all'azienda di e/.", s.Avanti());
+				s.Cella(row, "colAziendaE", "AZ01 - Azienda uno");
+				Assert.Equal("Installazione completata con successo.", s.Installa());
+			}
+			Assert.Equal("AZ01", a.Valore("ESAFramework", "select ECompanyCodeLink from FW_Companies where Code = 'AZ1'"));
+			Assert.Equal("eAZ01", a.Valore("DBAZ1", "select ValueP from ParameterSysStd where ParameterSysId = 'eDBName'"));
+		}
+
+		[Fact]
+		public void Duplica_azienda_nella_cartella_scelta_sul_server()
+		{
+			Ambiente a = new Ambiente();
+			a.CreaDatabaseE();
+			a.Esegui("eSESSIONI", "INSERT INTO TS_PARAMETRI_GLOBALI (cod_parametro, des_valore) VALUES ('flg_utenteunico_db', '1')");
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, integratoE: true);
+				s.Cella(s.NuovaAzienda("AZ1", "DBAZ1"), "colAziendaE", "AZ01 - Azienda uno");
+				Assert.Equal("Installazione completata con successo.", s.Installa());
+			}
+			string backup = Path.Combine(a.Temp, "backup");
+			Directory.CreateDirectory(Path.Combine(backup, "sotto"));
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, integratoE: true);
+				bool duplicata = false;
+				s.Dialoghi["frmDuplicationCompany"] = f =>
+				{
+					Assert.Equal(new[] { "AZ1 - Azienda di prova" }, Voci(Sessione.Campo<ComboBox>(f, "cmbOriginCompanyManufact")));
+					ComboBox aziendaE = Sessione.Campo<ComboBox>(f, "cmbCompanyE");
+					Assert.Equal(new[] { "", "AZ02 - Azienda due" }, Voci(aziendaE));
+					s.Dialoghi["frmTreeView"] = t =>
+					{
+						TreeNode node = Sessione.Campo<TreeView>(t, "tvDirectory").Nodes[0];
+						foreach (string parte in backup.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+						{
+							node.Expand();
+							node = node.Nodes.Cast<TreeNode>().Single(n => n.Text == parte);
+						}
+						node.Expand();
+						Assert.Equal("sotto", node.Nodes.Cast<TreeNode>().Single().Text);
+						node.TreeView.SelectedNode = node;
+						Sessione.Campo<Button>(t, "btnOK").PerformClick();
+					};
+					Sessione.Campo<Button>(f, "btOk").PerformClick();
+					Assert.Equal(backup + "/", Sessione.Campo<TextBox>(f, "txtPathTemp").Text.Replace('\\', '/'));
+
+					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
+					Assert.Equal("Non è stato indicato il campo Codice azienda", s.Messaggi.Last());
+					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ2";
+					Sessione.Campo<TextBox>(f, "txtCompanyDescription").Text = "Copia di AZ1";
+					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ2";
+					aziendaE.SelectedIndex = 1;
+					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
+					Assert.Equal(100, Sessione.Campo<ProgressBar>(f, "prgBar").Value);
+					duplicata = true;
+				};
+				s.Clic("btnCompanyCopy");
+				Assert.True(duplicata);
+				Assert.Equal("Procedura di duplicazione terminata con successo", s.Messaggi.Last());
+				Assert.Contains("AZ2", s.Griglia.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["colCodAzienda"].Value));
+			}
+			Assert.True(File.Exists(Path.Combine(backup, "DATABASE_ORIG.bak")));
+			Assert.Equal("AZ2", a.Valore("DBAZ2", "select CompanyId from Company"));
+			Assert.Equal("AZ02", a.Valore("DBAZ2", "select ValueP from ParameterSysStd where ParameterSysId = 'eCompanyName'"));
+			Assert.Equal("eAZ02", a.Valore("DBAZ2", "select ValueP from ParameterSysStd where ParameterSysId = 'eDBName'"));
+			Assert.Equal("DBAZ2", a.Valore("ESAFramework", "select DBName from FW_Companies where Code = 'AZ2'"));
+			Assert.Equal("AZ02", a.Valore("ESAFramework", "select ECompanyCodeLink from FW_Companies where Code = 'AZ2'"));
+			foreach (string tabella in new[] { "FW_ApplicationsCompanies", "FW_SubModuleCompany", "FW_CompanyConfigurations" })
+				Assert.Equal("1", a.Valore("ESAFramework", "select count(1) from " + tabella + " where CompanyCode = 'AZ2'"));
+		}
+	}
+}
