@@ -90,6 +90,8 @@ namespace SetupDatabase.Tests
 					Sessione.Campo<TextBox>(f, "txtCompanyDescription").Text = "Copia di AZ1";
 					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ2";
 					aziendaE.SelectedIndex = 1;
+					// Mono alla chiusura del dialogo convalida di nuovo la combo (su Windows il fuoco resta sul bottone Duplica)
+					aziendaE.CausesValidation = false;
 					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
 					Assert.Equal(100, Sessione.Campo<ProgressBar>(f, "prgBar").Value);
 					duplicata = true;
