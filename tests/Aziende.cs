@@ -46,6 +46,26 @@ namespace SetupDatabase.Tests
 		}
 
 		[Fact]
+		public void Aziende_registrate_come_applicazioni_da_un_vecchio_framework_passano_in_FW_Companies()
+		{
+			Ambiente a = new Ambiente();
+			a.Esegui(null, "CREATE DATABASE DBOLD\nGO\nCREATE DATABASE ESAFramework\nGO\nuse ESAFramework\nGO\n" +
+				"CREATE TABLE FW_VERSION (version varchar(20))\nGO\nINSERT INTO FW_VERSION (version) VALUES ('01.01.00.00')\nGO\n" +
+				"CREATE TABLE FW_Applications (Code varchar(50), Description varchar(100), DBName varchar(100), ApplicationType varchar(50), ECompanyCodeLink varchar(50))\nGO\n" +
+				"INSERT INTO FW_Applications VALUES ('AZOLD', 'Vecchia azienda', 'DBOLD', 'eSigip', NULL)\nGO\n" +
+				"CREATE TABLE FW_Companies (Code varchar(50), Description varchar(100), ActivationKey varchar(50), DBName varchar(100), ECompanyCodeLink varchar(50))\nGO\n" +
+				"CREATE TABLE FW_ApplicationsCompanies (ApplicationCode varchar(50), CompanyCode varchar(50))\nGO");
+			for (int volte = 0; volte < 2; volte++)
+				using (Sessione s = new Sessione(a.Opzioni()))
+				{
+					s.FinoADatabaseApp(a);
+					Assert.Equal("AZOLD", s.Griglia.Rows.Cast<DataGridViewRow>().Single().Cells["colCodAzienda"].Value);
+				}
+			Assert.Equal("DBOLD", a.Valore("ESAFramework", "select DBName from FW_Companies where Code = 'AZOLD'"));
+			Assert.Equal("1", a.Valore("ESAFramework", "select count(1) from FW_Applications where Code = 'eSigip'"));
+		}
+
+		[Fact]
 		public void Duplica_azienda_nella_cartella_scelta_sul_server()
 		{
 			Ambiente a = new Ambiente();
@@ -86,6 +106,10 @@ namespace SetupDatabase.Tests
 
 					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
 					Assert.Equal("Non è stato indicato il campo Codice azienda", s.Messaggi.Last());
+					System.ComponentModel.CancelEventArgs convalida = new System.ComponentModel.CancelEventArgs();
+					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ1";
+					Sessione.Esegui(f, "txtCompanyId_Validating", f, convalida);
+					Assert.True(convalida.Cancel);
 					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ2";
 					Sessione.Campo<TextBox>(f, "txtCompanyDescription").Text = "Copia di AZ1";
 					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ2";

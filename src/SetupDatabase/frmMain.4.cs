@@ -368,7 +368,7 @@ namespace SetupDatabase
 			{
 				return SqlUtil.ConnectSQLServer(ref con, strServer, Options.User, Options.Password, Options.BWinAut, ref strErrMsg) &&
 					   SqlUtil.ExistDatabase(con, strDatabase) &&
-					   SqlUtil.OpenDataTable(ref con, out dtAziende, "select count(1) NumAziende from " + "[" + strDatabase.Replace("]", "]]") + "].dbo.Company", ref strErrMsg) &&
+					   SqlUtil.OpenDataTable(ref con, out dtAziende, "select count(1) NumAziende from [" + strDatabase.Replace("]", "]]") + "].dbo.Company", ref strErrMsg) &&
 					   Convert.ToInt32(dtAziende.Rows[0]["NumAziende"]) > 0;
 			}
 			finally
