@@ -82,6 +82,8 @@ namespace SetupDatabase.Tests
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a, integratoE: true);
+				s.Dialoghi["frmDuplicationCompany"] = f => Sessione.Campo<Button>(f, "btnCancel").PerformClick();
+				s.Clic("btnCompanyCopy");
 				bool duplicata = false;
 				s.Dialoghi["frmDuplicationCompany"] = f =>
 				{
@@ -114,8 +116,6 @@ namespace SetupDatabase.Tests
 					Sessione.Campo<TextBox>(f, "txtCompanyDescription").Text = "Copia di AZ1";
 					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ2";
 					aziendaE.SelectedIndex = 1;
-					// Mono alla chiusura del dialogo convalida di nuovo la combo (su Windows il fuoco resta sul bottone Duplica)
-					aziendaE.CausesValidation = false;
 					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
 					Assert.Equal(100, Sessione.Campo<ProgressBar>(f, "prgBar").Value);
 					duplicata = true;

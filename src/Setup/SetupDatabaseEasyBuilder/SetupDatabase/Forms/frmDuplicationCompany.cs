@@ -50,7 +50,7 @@ namespace SetupDatabase
         #region
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            this.Close();
+            this.DialogResult = DialogResult.Cancel;
         }
 
         private void btnDuplicate_Click(object sender, EventArgs e)
@@ -115,7 +115,8 @@ namespace SetupDatabase
             else
             {
                 MessageBox.Show("Procedura di duplicazione terminata con successo", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                this.Close();
+                // chiude il dialogo senza riconvalidare i campi (Close() sotto Mono riconvalida l'azienda di E/, ora collegata)
+                this.DialogResult = DialogResult.OK;
             }
         }
 
