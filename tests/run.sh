@@ -5,7 +5,7 @@ cd "$(dirname "$0")/.."
 dotnet build SetupDatabase.csproj -nologo -v q
 dotnet build stubs/ConfigAdmin/ConfigAdmin.csproj -nologo -v q -o tests/bin/Debug/ConfigAdmin
 dotnet build tests/SetupDatabase.Tests.csproj -nologo -v q
-runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 rm -rf tests/bin/Debug/net48/prove
 status=0
 MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/SetupDatabase.Tests.exe \
