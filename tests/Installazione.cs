@@ -111,9 +111,11 @@ namespace SetupDatabase.Tests
 			release = Path.Combine(a.Script, "eSigip/Update/01.03.00.00");
 			Directory.CreateDirectory(release);
 			File.WriteAllText(Path.Combine(release, "01_Errore.sql"), "INSERT INTO TabellaInesistente (Codice) VALUES ('X')\n");
+			Directory.CreateDirectory(Path.Combine(a.Script, "eSigip/Update/01.04.00.00")); // la più recente, non raggiunta dopo l'errore
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a);
+				Assert.EndsWith("Aggiornamento alla versione: /01.04.00.00", s.Pagina("pageDatabaseApp").Description);
 				Assert.Equal("Installazione completata con errori SQL.", s.Installa());
 				Assert.Equal("Setup database terminato con errori, premere OK per aprire il log.", s.Avanti());
 				string log = File.ReadAllText(Directory.GetFiles(s.Get<string>("strPathLog"), "*.log").Single());
@@ -138,8 +140,13 @@ namespace SetupDatabase.Tests
 				s.Cella(row, "colDBAzienda", row.Cells["colDatabaseAppl"].Value);
 				Assert.Equal("Specificare un nome database dell'azienda diverso dall'applicazione.", s.Avanti());
 				s.Cella(row, "colDBAzienda", "DBAZ1");
-				s.NuovaAzienda("AZ1", "DBAZ2");
+				DataGridViewRow nuova = s.NuovaAzienda("AZ1", "DBAZ2");
 				Assert.Equal("Attenzione: Codice azienda duplicato.", s.Avanti());
+				a.Esegui(null, "CREATE DATABASE DBESISTENTE");
+				s.Cella(nuova, "colCodAzienda", "AZ2");
+				s.Cella(nuova, "colDBAzienda", "DBESISTENTE");
+				Assert.Equal("Attenzione: Il database DBESISTENTE è già esistente nel server.", s.Avanti());
+				Assert.Same(nuova.Cells["colDBAzienda"], s.Griglia.CurrentCell);
 				Assert.Same(s.Pagina("pageDatabaseApp"), s.W.SelectedPage);
 			}
 		}

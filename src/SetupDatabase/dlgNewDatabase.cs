@@ -9,8 +9,6 @@ namespace SetupDatabase
     public class dlgNewDatabase : System.Windows.Forms.Form
     {
         #region Properties
-        protected SetupDatabaseOptions options;
-
         private string prefix = string.Empty;
         private string databaseRet = string.Empty;
 
@@ -42,7 +40,6 @@ namespace SetupDatabase
         public dlgNewDatabase(SetupDatabaseOptions options)
         {
             this.InitializeComponent();
-            this.options = options;
         }
         #endregion
 

@@ -103,7 +103,6 @@ namespace SetupDatabase
 
 				string strRelease = SqlUtil.GetDatabaseVersion(strCurrentServer, strDatabase, strTipoDatabase, Options);
 				string[] strDirectories = SqlUtil.GetScriptDirectories(Options.PathScript, strTipoDatabase, "Update", strRelease, false);
-				Array.Sort(strDirectories, StringComparer.OrdinalIgnoreCase);
 				for (int i = 0; i < strDirectories.Length; i++)
 				{
 					string[] strFiles = SqlUtil.GetScriptFiles(strDirectories[i]);

@@ -243,12 +243,12 @@ namespace SetupDatabase
                 //controllo non esista il database azienda
                 if (row.Cells["colCodAzienda"].Value != null)
                 {
-                    if (SqlUtil.ExistDatabase(con, row.Cells["colCodAzienda"].Value.ToString()))
+                    if (SqlUtil.ExistDatabase(con, row.Cells["colDBAzienda"].Value.ToString()))
                     {
-                        MessageBox.Show("Attenzione: Il database " + row.Cells["colCodAzienda"].Value + " è già esistente nel server.",
+                        MessageBox.Show("Attenzione: Il database " + row.Cells["colDBAzienda"].Value + " è già esistente nel server.",
                                                        Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colCodAzienda"];
+                        dgvApplication.CurrentCell = row.Cells["colDBAzienda"];
                         dgvApplication.BeginEdit(true);
                         bOK = false;
                     }

@@ -72,8 +72,6 @@ namespace System.Data.OleDb
             s.Begin();
             return new OleDbTransaction(this, s);
         }
-
-        public OleDbTransaction BeginTransaction(IsolationLevel isolationLevel) { return BeginTransaction(); }
     }
 
     public sealed class OleDbTransaction : IDisposable
@@ -84,7 +82,6 @@ namespace System.Data.OleDb
         internal OleDbTransaction(OleDbConnection connection, StandInSession session) { Connection = connection; this.session = session; }
 
         public OleDbConnection Connection { get; private set; }
-        public IsolationLevel IsolationLevel { get { return IsolationLevel.ReadCommitted; } }
 
         void End(bool commit)
         {
@@ -100,7 +97,6 @@ namespace System.Data.OleDb
 
     public sealed class OleDbParameter
     {
-        public OleDbParameter() { }
         public OleDbParameter(string name, object value) { ParameterName = name; Value = value; }
         public string ParameterName { get; set; }
         public object Value { get; set; }
@@ -109,12 +105,8 @@ namespace System.Data.OleDb
     public sealed class OleDbParameterCollection : IEnumerable
     {
         readonly List<OleDbParameter> items = new List<OleDbParameter>();
-        public int Count { get { return items.Count; } }
-        public OleDbParameter this[int index] { get { return items[index]; } }
-        public OleDbParameter this[string name] { get { return items.First(p => string.Equals(p.ParameterName, name, StringComparison.OrdinalIgnoreCase)); } }
         public OleDbParameter Add(OleDbParameter parameter) { items.Add(parameter); return parameter; }
         public OleDbParameter AddWithValue(string parameterName, object value) { return Add(new OleDbParameter(parameterName, value)); }
-        public void Clear() { items.Clear(); }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
         internal IList<object> Values() { return items.Select(p => p.Value).ToList(); }
     }
@@ -122,9 +114,6 @@ namespace System.Data.OleDb
     public sealed class OleDbCommand : IDisposable
     {
         public OleDbCommand() { }
-        public OleDbCommand(string cmdText) { CommandText = cmdText; }
-        public OleDbCommand(string cmdText, OleDbConnection connection) { CommandText = cmdText; Connection = connection; }
-        public OleDbCommand(string cmdText, OleDbConnection connection, OleDbTransaction transaction) : this(cmdText, connection) { Transaction = transaction; }
 
         public string CommandText { get; set; }
         public int CommandTimeout { get; set; } = 30;
@@ -149,8 +138,6 @@ namespace System.Data.OleDb
         }
 
         public OleDbDataReader ExecuteReader() { int n; StandInRowset rs = Run("ExecuteReader", out n); return new OleDbDataReader(rs, n); }
-        public OleDbDataReader ExecuteReader(CommandBehavior behavior) { return ExecuteReader(); }
-        public void Cancel() { }
         public void Dispose() { }
     }
 
@@ -283,9 +270,6 @@ namespace System.Data.OleDb
     {
         internal OleDbError(string message) { Message = message; }
         public string Message { get; private set; }
-        public int NativeError { get { return 0; } }
-        public string Source { get { return "Microsoft OLE DB Provider for SQL Server (stand-in)"; } }
-        public string SQLState { get { return "42000"; } }
         public override string ToString() { return Message; }
     }
 
@@ -293,8 +277,6 @@ namespace System.Data.OleDb
     {
         readonly List<OleDbError> errors;
         internal OleDbErrorCollection(params OleDbError[] errors) { this.errors = errors.ToList(); }
-        public int Count { get { return errors.Count; } }
-        public OleDbError this[int index] { get { return errors[index]; } }
         public IEnumerator GetEnumerator() { return errors.GetEnumerator(); }
         /// <summary>Unlike the real collection, says what failed: the messages of its errors.</summary>
         public override string ToString() { return string.Join(Environment.NewLine, errors.Select(e => e.Message)); }
@@ -304,6 +286,5 @@ namespace System.Data.OleDb
     {
         internal OleDbException(string message) : base(message) { Errors = new OleDbErrorCollection(new OleDbError(message)); }
         public OleDbErrorCollection Errors { get; private set; }
-        public override int ErrorCode { get { return unchecked((int)0x80040E14); } }
     }
 }

@@ -17,13 +17,13 @@ namespace System.Data.Sql
         public override DataTable GetDataSources()
         {
             var t = new DataTable("SqlDataSources");
-            foreach (string c in new[] { "ServerName", "InstanceName", "IsClustered", "Version" }) t.Columns.Add(c, typeof(string));
+            foreach (string c in new[] { "ServerName", "InstanceName" }) t.Columns.Add(c, typeof(string));
             string root = StandInStore.Root;
             if (!Directory.Exists(root)) return t;
             foreach (string name in Directory.GetDirectories(root).Select(Path.GetFileName).OrderBy(n => n, StringComparer.OrdinalIgnoreCase))
             {
                 int i = name.IndexOf('$');
-                t.Rows.Add(i < 0 ? name : name.Substring(0, i), i < 0 ? string.Empty : name.Substring(i + 1), "No", "15.0.2000.5");
+                t.Rows.Add(i < 0 ? name : name.Substring(0, i), i < 0 ? string.Empty : name.Substring(i + 1));
             }
             return t;
         }

@@ -581,6 +581,7 @@ namespace SetupDatabase
                 strPathScript += "\\";
 
             string[] strDirectories = System.IO.Directory.GetDirectories(strPathScript, "*.*", SearchOption.TopDirectoryOnly);
+            Array.Sort(strDirectories, StringComparer.OrdinalIgnoreCase);
 
             strCurrentRelease = ReFactorBadReleaseFormat(strCurrentRelease, strTipoDatabase);
 
