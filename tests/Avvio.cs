@@ -34,6 +34,23 @@ namespace SetupDatabase.Tests
 				Assert.Contains(opzione, output);
 		}
 
+		static void LeggiPercorsoScript()
+		{
+			AppDomain.CurrentDomain.SetData("PathScript", new SetupDatabaseOptions(Ambiente.Base, new string[0]).PathScript);
+		}
+
+		[Fact]
+		public void Senza_XPATHSCRIPT_gli_script_sono_nel_percorso_del_file_di_configurazione()
+		{
+			Ambiente a = new Ambiente();
+			string config = Path.Combine(a.Root, "SetupDatabase.config");
+			File.WriteAllText(config, "<configuration><appSettings><add key=\"DefaultPathScript\" value=\"" + a.Script + "\" /></appSettings></configuration>");
+			AppDomain dominio = AppDomain.CreateDomain("config", null, new AppDomainSetup { ApplicationBase = Ambiente.Base, ConfigurationFile = config });
+			dominio.DoCallBack(LeggiPercorsoScript);
+			Assert.Equal(a.Script + "\\", dominio.GetData("PathScript"));
+			AppDomain.Unload(dominio);
+		}
+
 		[Fact]
 		public void Opzioni_della_riga_di_comando_arrivano_al_wizard()
 		{

@@ -43,6 +43,21 @@ namespace SetupDatabase.Tests
 			}
 			Assert.Equal("AZ01", a.Valore("ESAFramework", "select ECompanyCodeLink from FW_Companies where Code = 'AZ1'"));
 			Assert.Equal("eAZ01", a.Valore("DBAZ1", "select ValueP from ParameterSysStd where ParameterSysId = 'eDBName'"));
+
+			// da E/ si torna a Stand-alone: il licenziatario di E/ non resta
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseSys(a, integratoE: true);
+				ComboBox licenziatario = s.Get<ComboBox>("cmbLicenziatarioE");
+				Assert.NotEmpty(licenziatario.Items);
+				for (int i = 0; i < 3; i++)
+					s.W.Back();
+				s.Get<RadioButton>("rbStandAlone").Checked = true;
+				for (int i = 0; i < 3; i++)
+					s.Avanti();
+				Assert.Same(s.Pagina("pageDatabaseSys"), s.W.SelectedPage);
+				Assert.Empty(licenziatario.Items);
+			}
 		}
 
 		[Fact]

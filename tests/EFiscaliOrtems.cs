@@ -1,6 +1,8 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace SetupDatabase.Tests
@@ -24,6 +26,16 @@ namespace SetupDatabase.Tests
 			string config = File.ReadAllText(Path.Combine(a.PathEFiscali, "eFiscali.exe.config"));
 			Assert.Contains("key=\"Server\" value=\"SRVTEST\"", config);
 			Assert.Contains("key=\"DatabaseSession\" value=\"ESASession\"", config);
+
+			// un'applicazione registrata senza database non prende la versione della riga precedente
+			a.Esegui("ESAFramework", "INSERT INTO FW_Applications (Code, Description, DBName, ApplicationType) VALUES ('eFiscali_4', 'Senza database', 'eFiscali_4', 'eFiscali')");
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, "EFISCALI");
+				DataGridViewRow row = s.Griglia.Rows.Cast<DataGridViewRow>().Last();
+				Assert.Equal("eFiscali_4", row.Cells["colDatabaseAppl"].Value);
+				Assert.Equal("", row.Cells["colVersion"].Value);
+			}
 		}
 
 		[Fact]
@@ -98,6 +110,10 @@ namespace SetupDatabase.Tests
 				s.Avanti();
 				s.Avanti();
 				Assert.Same(s.Pagina("pageCheck"), s.W.SelectedPage);
+				s.W.Back(); // salta solo la pagina dei database applicativi
+				Assert.Same(s.Pagina("pageDatabaseSys"), s.W.SelectedPage);
+				s.Avanti();
+				Assert.Same(s.Pagina("pageCheck"), s.W.SelectedPage);
 				Assert.Equal("ENVAZ1", s.Griglia.Rows[0].Cells["colOrtemsEnv"].Value);
 				s.W.Next();
 				Assert.True(s.Attendi(() => s.Get<Label>("labelProgress").Text == "Installazione terminata."));
@@ -108,6 +124,49 @@ namespace SetupDatabase.Tests
 			Assert.Equal("01.02.00.00", a.Valore("DBAZ1", "select max(version) from eSigipVersion"));
 			Assert.Equal("0", a.Valore("DBAZ1", "select count(1) from Company"));
 			Assert.Contains("DatabaseEnv=ENVAZ1", File.ReadAllText(ini));
+
+			// un'eccezione durante l'installazione (qui manca eSigipOrtems) non è un'installazione riuscita
+			a.Esegui("DBAZ1", "DROP TABLE eSigipOrtems");
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, ortems: true);
+				s.Cella(s.Griglia.Rows[0], "colCheck", true);
+				s.Cella(s.Griglia.Rows[0], "colOrtemsEnv", "ENVAZ1");
+				Assert.Equal("Installazione completata con errori SQL.", s.Installa());
+				Assert.Contains("eSigipOrtems", File.ReadAllText(Directory.GetFiles(s.Get<string>("strPathLog"), "*.log").Single()));
+			}
+		}
+
+		[Fact]
+		public void Conversione_Ortems_740_si_ferma_al_primo_passo_fallito()
+		{
+			Ambiente a = new Ambiente();
+			string installazione = Path.Combine(a.Root, "ortems740");
+			Directory.CreateDirectory(Path.Combine(installazione, "bin"));
+			foreach (string programma in new[] { "upddb.exe", "confvisu.exe" })
+			{
+				File.WriteAllText(Path.Combine(installazione, "bin", programma), "#!/bin/sh\n");
+				Process.Start("chmod", "+x " + Path.Combine(installazione, "bin", programma)).WaitForExit();
+			}
+			Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\ORTEMS\MP\7.4.0\MP&PS", "PATH", installazione);
+			// utenti già alla 7.4 (VERSION_740), configurazione alla 7.3 (nessuna tabella VERSION)
+			a.Esegui(null, "CREATE DATABASE DBUSR\nGO\nuse DBUSR\nGO\nCREATE TABLE VERSION (VERSION_740 varchar(20))\nGO\nCREATE TABLE DBUSR_USER (LOGIN varchar(50))\nGO\nCREATE DATABASE CONF");
+			string script = Path.Combine(a.Script, "ORTDBUsr/Update/7.4.0.1");
+			Directory.CreateDirectory(script);
+			string[] passi = { "01_Creazione_User_Ortems.sql", "02_Creazione_Environnement_standard.sql", "04_Creazione_Env_Class_Standard.sql" };
+			string[] messaggi = { "Popolamento Environnement standard fallita.", "Creazione ENV_CLASS Stamdard fallita." };
+			for (int i = 0; i < messaggi.Length; i++)
+			{
+				foreach (string passo in passi)
+					File.WriteAllText(Path.Combine(script, passo), passo == passi[i + 1] ? "INSERT INTO TabellaInesistente (Codice) VALUES ('X')" : "INSERT INTO DBUSR_USER (LOGIN) VALUES ('ORTEMS')");
+				using (Sessione s = new Sessione(a.Opzioni()))
+				{
+					s.FinoADatabaseApp(a, ortems: true);
+					Assert.Contains("Procedere convertendo il database degli utenti alla versione 7.4.0.", s.Messaggi);
+					Assert.StartsWith(messaggi[i] + " L'aggiornamento alla versione 7.4.0. non verrà effettuato.", s.Messaggi.Last());
+				}
+			}
+			Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\ORTEMS");
 		}
 	}
 }

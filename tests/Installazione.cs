@@ -102,6 +102,8 @@ namespace SetupDatabase.Tests
 				Assert.Equal("01.01.00.00", row.Cells["colVersion"].Value);
 				Assert.Equal(true, row.Cells["colExist"].Value);
 				Assert.Equal("Presenti", row.Cells["colPrecaricaDatiESigip"].Value);
+				s.Griglia.CurrentCell = row.Cells["colDescAzienda"];
+				Assert.False(s.Griglia.BeginEdit(true)); // azienda esistente: la descrizione non si modifica
 				Assert.Equal("Installazione completata con successo.", s.Installa());
 			}
 			Assert.Equal("01.02.00.00", a.Valore("DBAZ1", "select max(version) from eSigipVersion"));
@@ -161,15 +163,18 @@ namespace SetupDatabase.Tests
 				s.NuovaAzienda("AZ1", "DBAZ1");
 				s.Installa();
 			}
+			a.Esegui("ESAFramework", "INSERT INTO FW_Companies (Code, Description, DBName) VALUES ('AZ2', 'Senza database', 'DBAZ2')\nGO\n" +
+				"INSERT INTO FW_ApplicationsCompanies (ApplicationCode, CompanyCode) VALUES ('eSigip', 'AZ2')");
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a);
+				Assert.Equal("", s.Griglia.Rows[1].Cells["colVersion"].Value); // non la versione di AZ1
 				s.Risposta = testo => DialogResult.Yes;
 				s.Griglia.CurrentCell = s.Griglia.Rows[0].Cells["colCodAzienda"];
 				s.Griglia.Rows[0].Selected = true;
 				s.Clic("btnDelRow");
 				Assert.Equal("Sei sicuro di voler eliminare questa azienda? Verranno eliminati i database dalla base dati.", s.Messaggi.Single());
-				Assert.Equal(0, s.Griglia.Rows.Count);
+				Assert.Equal("AZ2", s.Griglia.Rows.Cast<DataGridViewRow>().Single().Cells["colCodAzienda"].Value);
 			}
 			Assert.False(a.Esiste("DBAZ1"));
 			foreach (string tabella in new[] { "FW_Companies", "FW_ApplicationsCompanies", "FW_SubModuleCompany" })

@@ -8,7 +8,7 @@ dotnet build tests/SetupDatabase.Tests.csproj -nologo -v q
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 rm -rf tests/bin/Debug/net48/prove
 status=0
-MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/SetupDatabase.Tests.exe \
+MONO_IOMAP=all MONO_REGISTRY_PATH="$PWD/tests/bin/registro" xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/SetupDatabase.Tests.exe \
   -noshadow -parallel none -xml tests/bin/risultati.xml "$@" || status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET

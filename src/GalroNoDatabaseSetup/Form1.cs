@@ -296,6 +296,8 @@ namespace SetupDatabase
 								strDBVersion = SqlUtil.GetDatabaseVersion(strCurrentServer, strDBName, strApplType, Options);
 								if (rbTipoInstESIGIP.Checked) SqlUtil.GetOrtemsDatabasesName(con, strDBName, Options, ref strCurrentDatabaseOrtemsUsr, ref strCurrentDatabaseOrtemsEnv, ref strCurrentDatabaseOrtemsConf);
 							}
+							else
+								strDBVersion = string.Empty;
 
 							dgvApplication.Rows[iPos].Cells["colCheck"].Value = (strDBVersion != string.Empty); ;
 							dgvApplication.Rows[iPos].Cells["colCodAppl"].Value = strCodAppl;
@@ -437,6 +439,11 @@ namespace SetupDatabase
 							{
 								currentVersion = SqlUtil.GetDatabaseVersion(strCurrentServer, strDbCompany, databaseType, Options);
 								if (rbTipoInstESIGIP.Checked) SqlUtil.GetOrtemsDatabasesName(con, strDbCompany, Options, ref strCurrentDatabaseOrtemsUsr, ref strCurrentDatabaseOrtemsEnv, ref strCurrentDatabaseOrtemsConf);
+							}
+							else
+							{
+								currentVersion = string.Empty;
+								strCurrentDatabaseOrtemsUsr = strCurrentDatabaseOrtemsEnv = strCurrentDatabaseOrtemsConf = null;
 							}
 
 							currentRow.Cells["colTipoDB"].Value = applicationType;

@@ -468,7 +468,7 @@ namespace SetupDatabase {
 				ok = false;
 				bool bExist;
 				// BUG 12599 - se il campo ha un valore null va in errore
-				if ((dgvApplication.CurrentRow.Cells["colExist"].Value == null) || (((bool)dgvApplication.CurrentRow.Cells["colExist"].Value) == false)) bExist = false; else bExist = true;
+				if ((srow.Cells["colExist"].Value == null) || (((bool)srow.Cells["colExist"].Value) == false)) bExist = false; else bExist = true;
 				if (bExist) {
 					ok = DeleteDatabaseApplicativi(srow);
 				}

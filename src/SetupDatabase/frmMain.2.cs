@@ -463,6 +463,12 @@ namespace SetupDatabase
                 .StartNew(() => Do(comboItemLicenziatario, dbSession, dbFramework, tipoInstESIGIP, webServiceServerName, tipoInstEFISCALI, ortems))
                 .ContinueWith(t =>
                 {
+                    if (t.IsFaulted)
+                    {
+                        InitErrorLog("Installazione");
+                        WriteErrorLog("Errore durante l'installazione:", t.Exception.GetBaseException().ToString());
+                        bErroreSQL = true;
+                    }
                     BeginInvoke((Action)(() =>
                     {
                         labEsito.Text = bErroreSQL ? "Installazione completata con errori SQL." : "Installazione completata con successo.";

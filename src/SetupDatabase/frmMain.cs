@@ -469,8 +469,9 @@ namespace SetupDatabase
         private void wizardSetup_AfterSwitchPages(object sender, EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
         {
             EsaWizard.Controls.WizardPage pageNext = wizardSetup.Pages[e.NewIndex];
-            //Versione DedicataESIGIPClientOrtems--> salta pagina tipoInstesigip
-            if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems && e.NewIndex < e.OldIndex)
+            //Versione DedicataESIGIPClientOrtems--> salta all'indietro le pagine che in avanti passano da sole
+            if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems && e.NewIndex < e.OldIndex &&
+                (pageNext == pageTipoInstallazione || pageNext == pageTipoIntegrazioneESigip || pageNext == pageDirectory || pageNext == pageDatabaseApp))
             {
                 wizardSetup.Back();
             }

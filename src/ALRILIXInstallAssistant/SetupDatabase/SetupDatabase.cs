@@ -668,12 +668,11 @@ namespace SetupDatabase
                             }
                             
                             if (bReturn){
-                                CreateEnvironnementStandard( conBase,  options,  parent);
+                                bReturn = CreateEnvironnementStandard( conBase,  options,  parent);
                             }
                             dbOrtmesConfEnv = null;
                             if (bReturn){
                                 dbOrtmesConfEnv = RetrieveOrtemsENVDatabase (conBase, options);
-								conBase.Open();
                                 if( dbOrtmesConfEnv != null && dbOrtmesConfEnv.Count > 0){
                                     for(int i = 0; i < dbOrtmesConfEnv.Count; i++){
                                         if (!CreateEnvironnementENV( conBase,  options, dbOrtmesConfEnv[i], parent)){
@@ -685,7 +684,7 @@ namespace SetupDatabase
                             }
                             
                             if (bReturn){
-                                CreateEnvClassStandard( conBase,  options,  parent);
+                                bReturn = CreateEnvClassStandard( conBase,  options,  parent);
                             }
                             if (bReturn) {
                                 if (dbOrtmesConfEnv != null && dbOrtmesConfEnv.Count > 0){
@@ -822,10 +821,10 @@ namespace SetupDatabase
             OleDbCommand cmd = new OleDbCommand();
             OleDbDataReader dr = null;
             OleDbConnection con = null;
+            bool isLocalConnection = false;
 
             try
             {
-                bool isLocalConnection;
                 // Porto la connessione sul database appropriato
                 con = CopyConnection(conBase, "master", options, out isLocalConnection);
 
@@ -857,7 +856,7 @@ namespace SetupDatabase
                     dr.Dispose();
                 }
                 cmd.Dispose();
-                if (con != null)
+                if (con != null && isLocalConnection)
                 {
                     con.Close();
                 }
@@ -871,10 +870,10 @@ namespace SetupDatabase
             OleDbCommand cmd = new OleDbCommand();
             OleDbDataReader dr = null;
             OleDbConnection con = null;
+            bool isLocalConnection = false;
 
             try
             {
-                bool isLocalConnection;
                 // Porto la connessione sul database appropriato
                 con = CopyConnection(conBase, strDataBase, options, out isLocalConnection);
 
@@ -903,7 +902,7 @@ namespace SetupDatabase
                     dr.Dispose();
                 }
                 cmd.Dispose();
-                if (con != null)
+                if (con != null && isLocalConnection)
                 {
                     con.Close();
                 }

@@ -341,8 +341,6 @@ namespace SetupDatabase
                             pathScript += "\\";
                         }
                     }
-
-                    this.pathScript = value;
                 }
                 else
                 {

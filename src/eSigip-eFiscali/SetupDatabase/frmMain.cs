@@ -178,7 +178,7 @@ namespace SetupDatabase
 		public static string LOGIN_USER = "login";
 
 		public const string DEFAULT_EFISCALI_LOGIN = "eFiscaliDB";
-		public const string DEFAULT_EFISCALI_PWD = "123456AB";
+		public static readonly string DEFAULT_EFISCALI_PWD = System.Configuration.ConfigurationManager.AppSettings["DefaultEFiscaliPwd"];
 		public const string DEFAULT_WEBSERVICE_SERVER = "localhost";
 
 		public const string ACQCLIENT_DIRECTORY = "AcqClient";

@@ -31,7 +31,7 @@ namespace SetupDatabase
                                 ///Le celle delle ortems non devono essere modificabili se il database ha le ortems precaricate
                                 if (dgvApplication.CurrentRow.Cells["colExistOrtems"].Value == null || ((bool)dgvApplication.CurrentRow.Cells["colExistOrtems"].Value) == false)
                                 {
-                                    if (dgvApplication.CurrentCell == dgvApplication.CurrentRow.Cells["colOrtemsEnv"] || dgvApplication.CurrentCell == dgvApplication.CurrentRow.Cells["colOrtemsConf"] || dgvApplication.CurrentCell == dgvApplication.CurrentRow.Cells["colOrtemsUsr"] || dgvApplication.CurrentCell.ColumnIndex != dgvApplication.CurrentRow.Cells["colTipoMenu"].ColumnIndex)
+                                    if (dgvApplication.CurrentCell == dgvApplication.CurrentRow.Cells["colOrtemsEnv"] || dgvApplication.CurrentCell == dgvApplication.CurrentRow.Cells["colOrtemsConf"] || dgvApplication.CurrentCell == dgvApplication.CurrentRow.Cells["colOrtemsUsr"] || dgvApplication.CurrentCell.ColumnIndex == dgvApplication.CurrentRow.Cells["colTipoMenu"].ColumnIndex)
                                     {
                                         e.Cancel = false;
                                     }
@@ -153,6 +153,7 @@ namespace SetupDatabase
 
         private void BeforeSwitchFromTipoIntegrazione2Next(Wizard.BeforeSwitchPagesEventArgs e)
         {
+            var tipoIntegrazionePrecedente = tipoIntegrazione;
             tipoIntegrazione = SetupDatabaseOptions.enTipoIntegrazione.StandAlone;
             gbLinkE.Visible = false;
             colAziendaE.Visible = false;
@@ -171,7 +172,7 @@ namespace SetupDatabase
 
                 if (rbIntegratoConE.Checked)
                 {
-                    if (this.tipoIntegrazione != SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE)
+                    if (tipoIntegrazionePrecedente != SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE)
                     {
                         bPopolaDatabaseApp = true;
                         bPopolaDatabaseESYS = true;
@@ -187,7 +188,7 @@ namespace SetupDatabase
 
                 if (rbStandAlone.Checked)
                 {
-                    if (tipoIntegrazione != SetupDatabaseOptions.enTipoIntegrazione.StandAlone)
+                    if (tipoIntegrazionePrecedente != SetupDatabaseOptions.enTipoIntegrazione.StandAlone)
                     {
                         bPopolaDatabaseApp = true;
                         bPopolaDatabaseESYS = true;
@@ -203,7 +204,7 @@ namespace SetupDatabase
 
                 if (rbMetropolis.Checked)
                 {
-                    if (tipoIntegrazione != SetupDatabaseOptions.enTipoIntegrazione.Metropolis)
+                    if (tipoIntegrazionePrecedente != SetupDatabaseOptions.enTipoIntegrazione.Metropolis)
                     {
                         bPopolaDatabaseApp = true;
                         bPopolaDatabaseESYS = true;
@@ -219,7 +220,7 @@ namespace SetupDatabase
 
                 if (rbExploit.Checked)
                 {
-                    if (tipoIntegrazione != SetupDatabaseOptions.enTipoIntegrazione.Exploit)
+                    if (tipoIntegrazionePrecedente != SetupDatabaseOptions.enTipoIntegrazione.Exploit)
                     {
                         bPopolaDatabaseApp = true;
                         bPopolaDatabaseESYS = true;
