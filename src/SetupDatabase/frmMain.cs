@@ -1,613 +1,576 @@
 using System;
 using System.Windows.Forms;
-using System.Xml.Serialization;
-
-namespace SetupDatabase
-{
-    public partial class frmMain : Form
-    {
-        private void InsertFlagUtenteUnicoDB(System.Data.OleDb.OleDbConnection con)
-        {
-            SqlUtil.ExtendedScriptSqlError ExtErr = SqlUtil.ExtendedScriptSqlError.NO_EXT_ERROR;
-
-            string strInsertFlagUtenteUnicoDB = @"
-			 use {DB_ESESSIONI} 
-			
-			 INSERT INTO TS_PARAMETRI_GLOBALI ( cod_parametro, des_valore, des_descrizione, flg_standard, flg_personalizza ) 
-			 SELECT 'flg_utenteunico_db', '1', 'Parametro riservato', '1', '1'
-			 WHERE NOT EXISTS( SELECT 1 FROM TS_PARAMETRI_GLOBALI WHERE cod_parametro = 'flg_utenteunico_db' )
+using System.Data.SqlClient;
+using System.Data.OleDb;
+using Microsoft.Win32;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.ComponentModel;
 
 
-			  UPDATE TS_PARAMETRI_GLOBALI SET des_valore = '1', des_descrizione = 'Parametro riservato', flg_standard = '1', flg_personalizza = '1'
-			 WHERE cod_parametro = 'flg_utenteunico_db'
-			 ";
+namespace SetupDatabase {
+    public partial class frmMain : System.Windows.Forms.Form {
+		protected SetupDatabaseOptions options;
+		protected Process   process;
 
-            string DB_ESESSIONI = GetDBESessioni();
-
-            strInsertFlagUtenteUnicoDB = strInsertFlagUtenteUnicoDB.Replace("{DB_ESESSIONI}", DB_ESESSIONI).Replace("\t", string.Empty).Replace("\n", string.Empty).Replace("\r", "");
-            string strErr = string.Empty;
-
-            InitErrorLog(DB_ESESSIONI);
-            if (!SqlUtil.ExecCommand(con, DB_ESESSIONI, Options, true, strInsertFlagUtenteUnicoDB, ref strErr, true, ref ExtErr))
-            {
-                WriteErrorLog("DATABASE: " + DB_ESESSIONI + " SCRIPT InsertFlagUtenteUnicoDB: ", strInsertFlagUtenteUnicoDB + "\r\n" + "ERRORE:\r\n" + strErr + "\r\n++--++--++--++--++--++--++\r\n");
-                bErroreSQL = true;
-            }
-
-            if (bErroreSQL)
-            {
-                MessageBox.Show("Errore inserimento flag utente unico db su e/: :\r\n" + strErr, Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
-        }
-       
-
-        private void BeforeSwitchFromDatabaseAppNext(EsaWizard.Controls.Wizard.BeforeSwitchPagesEventArgs e)
-        {
-            string strErr = string.Empty;
-            System.Data.OleDb.OleDbConnection con = new System.Data.OleDb.OleDbConnection();
-            Cursor.Current = Cursors.WaitCursor;
-
-            if (!SqlUtil.ConnectSQLServer(ref con, strCurrentServer, Options.User, Options.Password, Options.BWinAut, ref strErr))
-            {
-                SqlUtil.DisconnectSQLServer(ref con);
-
-                MessageBox.Show(string.Format("Errore durante la connessione al server:\r\n\r\n{0}", strErr), Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                Cursor.Current = Cursors.Default;
-                e.Cancel = true;
-                return;
-            }
-
-            int numCompanyWebService = 0;
-            int numCompanyBackground = 0;
-
-            foreach (DataGridViewRow dgvRow in dgvApplication.Rows)
-            {
-                bool bPreExistDatabase = IsChecked("colExist", dgvRow);
-
-                bool bOK = CheckTipoApplicazione(dgvRow);
-
-                //controlli di integrazione application
-                if (bOK)
-                    bOK = CheckAllApplicationProperties(ref numCompanyWebService, ref numCompanyBackground, dgvRow);
+		[System.Runtime.InteropServices.DllImport("user32.dll")]
+		private static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
+		private const int CB_SHOWDROPDOWN = 0x014F;
+	
+		#region variabili private
+		private bool bESAFrameworkCheckNew;
+		private bool bESASessionCheckNew;
+		public bool bErroreSQL;
+		private bool bInstallazione_EFISCALI_Presente;
+		private bool bInstallazione_ESIGIP_Presente;
+		private bool bPopolaDatabaseApp;
+		private bool bPopolaDatabaseESASession;
+		private bool bPopolaDatabaseESYS;
+		private bool bPopolamentoCmbESAFrameworkInCorso;
+		private bool bPopolamentoCmbESASessionInCorso;
+		private bool bPopolamentoCmbLicenziatarioEInCorso;
+		private bool bPrevCheckInstEFISCALI;
+		private bool bPrevCheckInstESIGIP;
+		private int nErrorCount;
+		private string strServerEWorks;
+		private string strDatabaseEWorks;
+		private string strUserDatabaseEWorks;
+		private string strPasswordDatabaseEWorks;
+		private bool chkServerJob = false;
+		private bool chkBackGround = false;
+		private bool chkLogistica = false;
+		private SetupDatabaseOptions.enTipoIntegrazione tipoIntegrazione;
+		private bool writeWebServiceInfo = false;
+		private string strServerPowerMES;
+		private string strDatabasePowerMES;
+		private string strUserDatabasePowerMES;
+		private string strPasswordDatabasePowerMES;
+		#endregion
 
 
-                if (bOK)
-                    bOK = CheckDBTipo(bPreExistDatabase, dgvRow);
+		#region const
+		private readonly string strGuid = Guid.NewGuid().ToString();
+		private bool ortemsMigrationTo740Required = true;
+		#endregion
 
-                if (bOK)
-                    bOK = CheckPreExistDatabase(con, bPreExistDatabase, dgvRow);
+		#region Attributes memorizzati per compatibilità con ambiente da caricare comunque nell'installazione eSigip
 
-                if (bOK)
-                    bOK = CheckGriglia(dgvRow);
-                
-                if (!bOK)
-                {
-                    e.Cancel = true;
-                    return;
-                }
-            }
-            
-            //controllo su web service max 1 qandidato
-            if (numCompanyWebService > 1)
-            {
-                MessageBox.Show("Impossibile legare più di un'azienda al web service",
-                                                 Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                Cursor.Current = Cursors.Default;
-                e.Cancel = true;
-                return;
-            }
+		private string strCurrentCodAppl = string.Empty;
+		private string strCurrentCodAziendaE = string.Empty;
+		private string strCurrentCodCompany = string.Empty;
+		private string strCurrentCodLicenziatario = string.Empty;
+		private string strCurrentDatabaseAppl = string.Empty;
+		private string strCurrentDatabaseESAFramework = string.Empty;
+		private string strCurrentDatabaseESASession = string.Empty;
+		private string strCurrentDatabaseESESSIONI = string.Empty;
+		private string strCurrentDatabaseESYS = string.Empty;
+		private string strCurrentDatabaseOrtemsConf = string.Empty;
+		public	string strCurrentDatabaseOrtemsEnv = string.Empty;
+		public	string strCurrentDatabaseOrtemsUsr = string.Empty;
+		private string strCurrentDesAziendaE = string.Empty;
+		private string strCurrentDesDatabaseComE = string.Empty;
+		private string strCurrentDesDatabaseE = string.Empty;
+		private string strCurrentDesLicenziatario = string.Empty;
+		private string strCurrentDescrAppl = string.Empty;
+		private string strCurrentDescrCompany = string.Empty;
+		private string strCurrentERPName = string.Empty;
+		private string strCurrentPathInst = string.Empty;
+		private string strCurrentServer = string.Empty;
+		private string strCurrentTipoDatabaseAppl = string.Empty;
+		private string strDatabaseCompany = string.Empty;
+		private string strESigipMenu = string.Empty;
 
-            //controllo su background max 1 qandidato
-            if (numCompanyBackground > 1)
-            {
-                MessageBox.Show("Scegliere solo un'azienda per il servizio di background",
-                                                Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                Cursor.Current = Cursors.Default;
-                e.Cancel = true;
-                return;
-            }
+		private string strFileLog = string.Empty;
+		private string strNewDatabaseESAFramework = string.Empty;
+		private string strNewDatabaseESASession = string.Empty;
+		private string strPathLog = string.Empty;
+		private string strPrevContextInfo = string.Empty;
+		private string strPrevDBEsaFramework = string.Empty;
+		private string strPrevDBEsaSession = string.Empty;
+		private string strPrevDBSys = string.Empty;
+		private string strPrevServer = string.Empty;
+		private string strTextInitErrorLog = string.Empty;
+		private string strWebServiceCodAzienda = string.Empty;
+		private string strWebServiceCodAziendaE = string.Empty;
+		private string strWebServiceCodLicenziatario = string.Empty;
+		private string strWebServiceESASession = string.Empty;
+		private string _strWebServiceServer = string.Empty;
+		private string currentDBSistema = string.Empty;
+		public string StrWebServiceServer { get { return _strWebServiceServer; } set { _strWebServiceServer = value; } }
+        #endregion
+        #region media wizard
+		private EsaWizard.Controls.Wizard wizardSetup;
+		private EsaWizard.Controls.WizardPage pageWelcome;
+		private EsaWizard.Controls.WizardPage pageConnectDB;
+		private EsaWizard.Controls.WizardPage pageDatabaseSys;
+		private EsaWizard.Controls.WizardPage pageCheck;
+		private System.ComponentModel.IContainer components = null;
+		private EsaWizard.Controls.WizardPage pageProgress;
+		private System.Windows.Forms.Label labelProgress;
+		private System.Windows.Forms.Label labEsito;
+		private System.Windows.Forms.Label labelPlaceholder;
+		private EsaWizard.Controls.WizardPage pageFinish;
+		private EsaWizard.Controls.WizardPage pageDirectory;
+        #endregion
+        #region txt dirscript dirtemp
+		private System.Windows.Forms.TextBox txtDirTemp;
+		private System.Windows.Forms.Label label8;
+        private System.Windows.Forms.TextBox txtDirScript;
+		private System.Windows.Forms.Label label7;
+		private EsaWizard.Controls.WizardPage pageDatabaseApp;
+		private System.Windows.Forms.DataGridView dgvApplication;
+		private System.Windows.Forms.Button btnBrowseDirScript;
+		private System.Windows.Forms.Button btnNewRow;
+		private System.Windows.Forms.Button btnBrowseDirTemp;
+		private System.Windows.Forms.Button btnDelRow;
+		private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
+		private System.Windows.Forms.GroupBox groupBox2;
+		private System.Windows.Forms.Label label4;
+		private System.Windows.Forms.Label label6;
+		private System.Windows.Forms.GroupBox gbLinkE;
+        #endregion
+        #region components
+		private System.Windows.Forms.ComboBox cmbLicenziatarioE;
+		private System.Windows.Forms.TextBox txtDatabaseESESSIONI;
+		private System.Windows.Forms.Label label9;
+		private System.Windows.Forms.Label label5;
+		private System.Windows.Forms.GroupBox groupBox3;
+		private System.Windows.Forms.TextBox txtPwd;
+		private System.Windows.Forms.TextBox txtUser;
+		private System.Windows.Forms.Label label3;
+		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.CheckBox cbWinAut;
+		private System.Windows.Forms.ComboBox cmbDBServer;
+		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.ToolTip toolTip1;
+		private System.Windows.Forms.Button btnNewESASession;
+		private System.Windows.Forms.ComboBox cmbESASession;
+		private System.Windows.Forms.ComboBox cmbESAFramework;
+		private System.Windows.Forms.Button btnNewESAFramework;
+        #endregion
 
-            SqlUtil.DisconnectSQLServer(ref con);
-            Cursor.Current = Cursors.Default;
+        #region tipo install
+		private EsaWizard.Controls.WizardPage pageTipoInstallazione;
+		private System.Windows.Forms.GroupBox groupBox4;
+		private System.Windows.Forms.RadioButton rbTipoInstESIGIP;
+		private System.Windows.Forms.RadioButton rbTipoInstEFISCALI;
+		private System.Windows.Forms.RadioButton rbTipoInstCom;
+		private System.Windows.Forms.GroupBox groupBox5;
+		private System.Windows.Forms.Button btnPopolaSQLServerInst;
+        #endregion
 
-        }
 
-        private bool CheckGriglia(DataGridViewRow row)
-        {
-            bool bOK = true;
-            foreach (DataGridViewRow dgvRow in dgvApplication.Rows)
-            {
-                if (bOK)
-                {
+        #region tipo integrazione
+		private EsaWizard.Controls.WizardPage pageTipoIntegrazioneESigip;
+		private EsaWizard.Controls.WizardPage pageTipoIntegrazioneEFiscali;
+		private System.Windows.Forms.GroupBox groupOptionsTipoIntegrazioneEFiscali;
+		private System.Windows.Forms.GroupBox groupOptions;
+		private System.Windows.Forms.RadioButton rbIntegratoConE;
+		private System.Windows.Forms.RadioButton rbStandAlone;
+		private System.Windows.Forms.RadioButton rbIntegratoConEEFiscali;
+		private System.Windows.Forms.RadioButton rbStandAloneEFiscali;
+        #endregion
 
-                    if (dgvRow != row)
-                    {
-                        //controllo non si può scegliere più di un'azienda di produzione dopo attualmente nella stessa riga
-                        if (dgvRow.Cells["colAziendaE"].Value != null && row.Cells["colAziendaE"].Value != null &&
-                            dgvRow.Cells["colAziendaE"].Value.ToString().Trim() == row.Cells["colAziendaE"].Value.ToString().Trim())
-                        {
-                            MessageBox.Show("Attenzione: Impossibile associare un'azienda di E/ a più aziende di E/Manufacturing",
-                                                         Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            Cursor.Current = Cursors.Default;
-                            dgvApplication.CurrentCell = dgvRow.Cells["colAziendaE"];
-                            dgvApplication.BeginEdit(true);
-                            bOK = false;
-                        }
 
-                        //controllo non ci siano duplicati se la riga non è stata cancellata
-                        if (dgvRow.Cells["colCheck"].Value != null && (bool)dgvRow.Cells["colCheck"].Value)
-                        {
-                            //controllo non si può duplicare il codice azienda dopo attualmente nella stessa riga
-                            if (rbTipoInstESIGIP.Checked)
-                            {
-                                if (dgvRow.Cells["colCodAzienda"].Value != null && row.Cells["colCodAzienda"].Value != null &&
-                                    dgvRow.Cells["colCodAzienda"].Value.ToString().Trim() == row.Cells["colCodAzienda"].Value.ToString().Trim())
-                                {
-                                    MessageBox.Show("Attenzione: Codice azienda duplicato.",
-                                                                     Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Cursor.Current = Cursors.Default;
-                                    dgvApplication.CurrentCell = dgvRow.Cells["colCodAzienda"];
-                                    dgvApplication.BeginEdit(true);
-                                    bOK = false;
-                                }
+        #region inst msde
+		private System.Windows.Forms.Label labInstMSDEInfo;
+		private System.Windows.Forms.Button cmdInstallaMSDE;
+		private System.Windows.Forms.RadioButton rbExploit;
+		private System.Windows.Forms.RadioButton rbMetropolis;
+		private System.Windows.Forms.GroupBox groupBox1;
+		private System.Windows.Forms.Label labelPath;
+        #endregion
 
-                                //controllo non si può duplicare il nome del database nome azienda attualmente nella stessa riga
-                                if (dgvRow.Cells["colDBAzienda"].Value != null && row.Cells["colDBAzienda"].Value != null &&
-                                    dgvRow.Cells["colDBAzienda"].Value.ToString().Trim() == row.Cells["colDBAzienda"].Value.ToString().Trim())
-                                {
-                                    MessageBox.Show("Attenzione: database azienda duplicato.",
-                                                                    Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Cursor.Current = Cursors.Default;
-                                    dgvApplication.CurrentCell = dgvRow.Cells["colDBAzienda"];
-                                    dgvApplication.BeginEdit(true);
-                                    bOK = false;
-                                }
-                            }
-                            else
-                            {
-                                if (dgvRow.Cells["colCodAppl"].Value != null && row.Cells["colCodAppl"].Value != null &&
-                                    dgvRow.Cells["colCodAppl"].Value.ToString().Trim() == row.Cells["colCodAppl"].Value.ToString().Trim())
-                                {
-                                    MessageBox.Show("Attenzione: Codice applicazione duplicato.",
-                                                                     Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Cursor.Current = Cursors.Default;
-                                    dgvApplication.CurrentCell = dgvRow.Cells["colCodAppl"];
-                                    dgvApplication.BeginEdit(true);
-                                    bOK = false;
-                                }
-                            }
-                            //controllo non si può duplicare il nome del database dopo attualmente nella stessa riga
-                            if (dgvRow.Cells["colDatabaseAppl"].Value != null && row.Cells["colDatabaseAppl"].Value != null &&
-                                dgvRow.Cells["colDatabaseAppl"].Value.ToString().Trim() == row.Cells["colDatabaseAppl"].Value.ToString().Trim() &&
-                                !string.IsNullOrEmpty(dgvRow.Cells["colDatabaseAppl"].Value.ToString()))
-                            {
-                                MessageBox.Show("Attenzione: Database applicativo duplicato.",
-                                                                Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                Cursor.Current = Cursors.Default;
-                                dgvApplication.CurrentCell = dgvRow.Cells["colDatabaseAppl"];
-                                dgvApplication.BeginEdit(true);
-                                bOK = false;
-                            }
+		private System.Windows.Forms.ComboBox comboBox1;
+		private System.Windows.Forms.TextBox textBox1;
+		private System.Windows.Forms.Label label10;
+		private System.Windows.Forms.CheckBox checkOrtems;
+        #region web serv
+		private System.Windows.Forms.TextBox txtWebServiceServerName;
+		private System.Windows.Forms.Label lblServer;
+        #endregion
+        #region btn config etc
+		private System.Windows.Forms.Button btnConfigEWorks;
+		private System.Windows.Forms.TextBox txtUserPswEWorks;
+		private System.Windows.Forms.TextBox txtUserNameEWorks;
+		private System.Windows.Forms.TextBox txtDatabaseEWorks;
+		private System.Windows.Forms.TextBox txtServerEWorks;
+		private System.Windows.Forms.Button bntUteUnico;
+		private System.Windows.Forms.Button btnCompanyCopy;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colCheck;
+		private System.Windows.Forms.DataGridViewComboBoxColumn colTipoDB;
+		private System.Windows.Forms.DataGridViewComboBoxColumn colTipoMenu;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colCodAppl;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colDatabaseAppl;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colDescrAppl;
+        #endregion
+        #region az
+		private System.Windows.Forms.DataGridViewTextBoxColumn colCodAzienda;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colDescAzienda;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colDBAzienda;
+        #endregion
 
-                            if (checkOrtems.Checked)
-                            {
-                                //controllo non si può duplicare il nome del database dopo attualmente nella stessa riga
-                                if (dgvRow.Cells["colOrtemsEnv"].Value != null && row.Cells["colOrtemsEnv"].Value != null &&
-                                    dgvRow.Cells["colOrtemsEnv"].Value.ToString().Trim() == row.Cells["colOrtemsEnv"].Value.ToString().Trim())
-                                {
-                                    MessageBox.Show("Attenzione: Database Tecnico di Ortems duplicato.",
-                                                                    Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Cursor.Current = Cursors.Default;
-                                    dgvApplication.CurrentCell = dgvRow.Cells["colOrtemsEnv"];
-                                    dgvApplication.BeginEdit(true);
-                                    bOK = false;
-                                }
+        #region col per az
+		private System.Windows.Forms.DataGridViewComboBoxColumn colAziendaE;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colExist;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colVersion;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colPre02;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colExistOrtems;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colOrtemsConf;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colOrtemsUsr;
+		private System.Windows.Forms.DataGridViewTextBoxColumn colOrtemsEnv;
+		private System.Windows.Forms.DataGridViewComboBoxColumn colPrecaricaDatiESigip;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colWebService;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colBackground;
+		private System.Windows.Forms.DataGridViewCheckBoxColumn colLogistica;
+		#endregion
+		
+		private System.Windows.Forms.ProgressBar prgBarMain;
+		private System.Windows.Forms.ProgressBar prgBar;
+		private System.Windows.Forms.Label label12;
+		private System.Windows.Forms.TextBox txtPerc;
+		private System.Windows.Forms.Label label11;
+		private System.Windows.Forms.Button btnConfigPowerMES;
+		private System.Windows.Forms.TextBox txtUserPswPowerMES;
+		private System.Windows.Forms.TextBox txtUserNamePowerMES;
+		private System.Windows.Forms.TextBox txtDatabasePowerMES;
+		private System.Windows.Forms.TextBox txtServerPowerMES;
 
-                                //controllo che il database utenti sia lo stesso su tutte le righe
-                                if (dgvRow.Cells["colOrtemsUsr"].Value != null && row.Cells["colOrtemsUsr"].Value != null &&
-                                    dgvRow.Cells["colOrtemsUsr"].Value.ToString().Trim() != row.Cells["colOrtemsUsr"].Value.ToString().Trim())
-                                {
-                                    MessageBox.Show("Attenzione: Database Utenti di Ortems diverso.",
-                                                                    Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Cursor.Current = Cursors.Default;
-                                    dgvApplication.CurrentCell = dgvRow.Cells["colOrtemsUsr"];
-                                    dgvApplication.BeginEdit(true);
-                                    bOK = false;
-                                }
+		#region Public Method
+		
+		public SetupDatabaseOptions Options {
+			get { return options; }
+		}
 
-                                //controllo che il database di configurazione sia lo stesso su tutte le righe
-                                if (dgvRow.Cells["colOrtemsConf"].Value != null && row.Cells["colOrtemsConf"].Value != null &&
-                                    dgvRow.Cells["colOrtemsConf"].Value.ToString().Trim() != row.Cells["colOrtemsConf"].Value.ToString().Trim())
-                                {
-                                    MessageBox.Show("Attenzione: Database Configurazione di Ortems diverso.",
-                                                                    Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Cursor.Current = Cursors.Default;
-                                    dgvApplication.CurrentCell = dgvRow.Cells["colOrtemsConf"];
-                                    dgvApplication.BeginEdit(true);
-                                    bOK = false;
-                                }
-                            }
-                        }
-                    }
-                }
+		#endregion
 
-            }
-            return bOK;
-        }
+        public frmMain(SetupDatabaseOptions options) {
+			this.options = options;
 
-        private bool CheckPreExistDatabase(System.Data.OleDb.OleDbConnection con, bool bPreExistDatabase, DataGridViewRow row)
-        {
-            bool bOK = true;
-            if (!bPreExistDatabase && rbTipoInstESIGIP.Checked)
-            {
-                //controllo non esista il database azienda
-                if (row.Cells["colCodAzienda"].Value != null)
-                {
-                    if (SqlUtil.ExistDatabase(con, row.Cells["colDBAzienda"].Value.ToString()))
-                    {
-                        MessageBox.Show("Attenzione: Il database " + row.Cells["colDBAzienda"].Value + " è già esistente nel server.",
-                                                       Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colDBAzienda"];
-                        dgvApplication.BeginEdit(true);
-                        bOK = false;
-                    }
-                }
-                else if (row.Cells["colDatabaseAppl"].Value != null &&
-                    SqlUtil.ExistDatabase(con, row.Cells["colDatabaseAppl"].Value.ToString()))
-                {    //controllo non esista il database applicativo
-                    MessageBox.Show("Attenzione: Il database " + row.Cells["colDatabaseAppl"].Value + " è già esistente nel server.",
-                                                    Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colDatabaseAppl"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
-            }
-            return bOK;
-        }
+            InitializeComponent();
 
-        private bool CheckDBTipo(bool bPreExistDatabase, DataGridViewRow row)
-        {
-            bool bOK = true;
-            if (row.Cells["colTipoDB"].Value != null && ((string)row.Cells["colTipoDB"].Value).CompareTo(Program.TipoDatabase.eSigip) == 0 &&
-                 tipoIntegrazione.CompareTo(SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE) == 0 && !bPreExistDatabase)
-            {
-                if (row.Cells["colAziendaE"].Value == null)
-                {   /*il database non è preesistente tipo e. quindi l'azienda di e/ da linkare  deve esistere in quanto deve essere la proposta di default 
-                 e aziende di e/ è diventato sempre più lento , quindi non facciamo estrarre tutti i database poichè così facendo,
-                 estraiamo solo quelli necessari*/
-                    MessageBox.Show("Specificare il collegamento all'azienda di e/.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colAziendaE"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
-            }
-            return bOK;
-        }
+            OrtemsClientInstallation();
 
-        private bool CheckAllApplicationProperties(ref int numCompanyWebService, ref int numCompanyBackground, DataGridViewRow row)
-        {
-            bool bOK = true;
-            if (!rbTipoInstESIGIP.Checked)
-            {
-                if (row.Cells["colCodAppl"].Value == null)
-                {
-                    MessageBox.Show("Specificare il codice dell'applicazione.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colCodAppl"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
-                if (row.Cells["colDatabaseAppl"].Value == null)
-                {
-                    MessageBox.Show("Specificare il nome del database.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colDatabaseAppl"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
-                if (row.Cells["colDescrAppl"].Value == null)
-                {
-                    MessageBox.Show("Specificare la descrizione dell'applicazione.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colDescrAppl"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
-            }
-            else if (rbTipoInstESIGIP.Checked)
-            {
-                if (row.Cells["colWebService"].Value != null && (bool)row.Cells["colWebService"].Value ||
-                    row.Cells["colBackground"].Value != null && (bool)row.Cells["colBackground"].Value ||
-                    row.Cells["colLogistica"].Value != null && (bool)row.Cells["colLogistica"].Value)
-                    if (string.IsNullOrEmpty(txtWebServiceServerName.Text))
-                    {
-                        MessageBox.Show("Specificare il nome del server.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        bOK = false;
-                    }
+            bntUteUnico.Visible = false;
+		}
 
-                if (row.Cells["colWebService"].Value != null && (bool)row.Cells["colWebService"].Value)
-                    numCompanyWebService++;
+		private void inizializzaCampiConnessioneDb() {
+			if (Options.Server != null) {
+				cmbDBServer.Text = Options.Server;
+				txtUser.Text = Options.User;
+				txtPwd.Text = Options.Password;
+				cbWinAut.Checked = Options.BWinAut;
+			}
+		}
 
-                if (row.Cells["colBackground"].Value != null && (bool)row.Cells["colBackground"].Value)
-                    numCompanyBackground++;
+		private void btnPopolaSQLServerInst_Click(object sender, System.EventArgs e) {
+			Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+			PopolaSQLServerInstanceName();
+			this.ShowDropDownList(cmbDBServer);
+			Cursor.Current = System.Windows.Forms.Cursors.Default;
+		}
 
-                if (row.Cells["colCodAzienda"].Value == null)
-                {
-                    MessageBox.Show("Specificare il codice dell'azienda.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colCodAzienda"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
-                if (row.Cells["colDBAzienda"].Value == null)
-                {
-                    MessageBox.Show("Specificare il nome del database dell'azienda.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colDBAzienda"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
+		private void dgvApplication_DataError(object sender, DataGridViewDataErrorEventArgs e) {
+			e.ThrowException = false;
+		}
 
-                if (tipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE && row.Cells["colAziendaE"].Value == null)
-                {
-                    MessageBox.Show("Specificare il collegamento all'azienda di e/.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colAziendaE"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
+		private void cmdInstallaMSDE_Click(object sender, System.EventArgs e) {
+			if (Options.StrFileSetupMSDE.Length > 0 || Options.StrFileSetupSSE.Length > 0) {
+				if (Environment.OSVersion.Platform == PlatformID.Win32Windows) {
+					if (MessageBox.Show("L'installazione di MSDE potrebbe richiedere il riavvio del pc.\r\nQuesto programma verrà ora interrotto e sarà necessario rieseguirlo manualmente ad installazione di MSDE terminata\r\n (Start / Programmi / Fabrikam / eFiscali_3 Configurazione Database) \r\nVuoi continuare?",Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No) return ; 
+				}
+				else if (MessageBox.Show("L'installazione di SQL Express potrebbe richiedere il riavvio del pc.\r\nQuesto programma verrà ora interrotto e sarà necessario rieseguirlo manualmente ad installazione terminata\r\n (Start / Programmi / Fabrikam / eFiscali_3 Configurazione Database) \r\nVuoi continuare?",Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No) return ; 
+				Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+				Process p=null;
+				try {
+					p = new Process();
+					if (Environment.OSVersion.Platform == PlatformID.Win32Windows) {
+						p.StartInfo.FileName = Options.StrFileSetupMSDE;
+						p.StartInfo.Arguments = " INSTANCENAME=EFISCALI SECURITYMODE=SQL SAPWD=<SA_PASSWORD> DISABLENETWORKPROTOCOLS=0 /L*v c:\\SetupMsdeEFISCALI.log";
+						p.StartInfo.ErrorDialog = true;
+						if (p.Start()) {
+							try {
+								Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\Fabrikam\eFiscali", "StartMSDEEFISCALI", "1");
+							} catch {}
+							p.Close(); p.Dispose();
+							System.Windows.Forms.Application.Exit();
+						}
+					}
+					else {
+						p.StartInfo.FileName = Options.StrFileSetupSSE;
+						p.StartInfo.Arguments = " /qb INSTANCENAME=EFISCALI ADDLOCAL=ALL SECURITYMODE=SQL SQLAUTOSTART=1 SQLBROWSERAUTOSTART=1 DISABLENETWORKPROTOCOLS=0 SAPWD=<SA_PASSWORD> SQLACCOUNT=\"NT AUTHORITY\\SYSTEM\" SQLPASSWORD= SQLBROWSERACCOUNT=\"NT AUTHORITY\\SYSTEM\" SQLBROWSERPASSWORD= AGTACCOUNT=\"NT AUTHORITY\\SYSTEM\" AGTPASSWORD= /L*v c:\\SetupSQLExpress.log";
+						p.StartInfo.ErrorDialog = true;
+						if (p.Start()) {
+							try {
+								Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\Fabrikam\eFiscali", "StartMSDEEFISCALI", "1");
+							} catch {}
+							p.Close(); p.Dispose();
+							System.Windows.Forms.Application.Exit();
+						}
+					}
+				}
+				catch(Exception error) {
+					MessageBox.Show( error.Message,Program.MESSAGE_CAPTION, 
+						MessageBoxButtons.OK, MessageBoxIcon.Error ); 
+				}
+				finally {
+					if (p != null) {p.Close(); p.Dispose();}
+					Cursor.Current = System.Windows.Forms.Cursors.Default;
+				}
+			}
+		}
+		
+		private void wizardSetup_Finish(object sender, System.EventArgs e) {
+		}
+        
+		private void frmMain_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
+			if (e.KeyCode == Keys.Enter && wizardSetup.NextEnabled) wizardSetup.Next();
+		}
 
-                //controllo diversità database
-                if (object.Equals(row.Cells["colDBAzienda"].Value, row.Cells["colDatabaseAppl"].Value))
-                {
-                    MessageBox.Show("Specificare un nome database dell'azienda diverso dall'applicazione.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colDBAzienda"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
+		private void cmbESASession_SelectedIndexChanged(object sender, System.EventArgs e) {
+			if (cmbESASession.SelectedItem.ToString() == strNewDatabaseESASession) bESASessionCheckNew = true;
+			if (!bPopolamentoCmbESASessionInCorso) {
+				PopolaDatabaseESAFramework();
+			}
+		}
 
-                if (row.Cells["colDescAzienda"].Value == null)
-                {
-                    MessageBox.Show("Specificare la descrizione dell'azienda.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    Cursor.Current = Cursors.Default;
-                    dgvApplication.CurrentCell = row.Cells["colDescAzienda"];
-                    dgvApplication.BeginEdit(true);
-                    bOK = false;
-                }
+		private void cmbESAFramework_SelectedIndexChanged(object sender, System.EventArgs e) {
+			if (bPopolamentoCmbESAFrameworkInCorso) return;
+		}
 
-                //CONTROLLO CAMPI ORTEMS
-                if (((bool)row.Cells["colCheck"].Value) && this.checkOrtems.Checked)
-                {
-                    if (row.Cells["colOrtemsConf"].Value == null || row.Cells["colOrtemsConf"].Value.ToString() == string.Empty)
-                    {
-                        MessageBox.Show("Specificare il nome del database di Configurazione di Ortems.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colOrtemsConf"];
-                        dgvApplication.BeginEdit(true);
-                        bOK = false;
-                    }
-                    else if (row.Cells["colOrtemsConf"].Value.ToString().Length > 15)
-                    {
-                        MessageBox.Show("Il nome del database di Configurazione di Ortems non può superare i 15 caratteri", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colOrtemsConf"];
-                        dgvApplication.BeginEdit(true);
-                        bOK = false;
-                    }
+		private void btnNewESASession_Click(object sender, System.EventArgs e) {
+			dlgNewDatabase f = new dlgNewDatabase(Options);
+			f.Prefix = Program.DefaultDatabaseESASession + "_";
+			f.DatabaseRet = strNewDatabaseESASession;
+			DialogResult ret = f.ShowDialog();
+			bool bSel = false;
+			if (ret == DialogResult.OK) {
+				strNewDatabaseESASession = f.DatabaseRet;
+				//controllo sel item esistente
+				for (int k=0; k<cmbESASession.Items.Count; k++) {
+					if (cmbESASession.Items[k].ToString() == strNewDatabaseESASession) {cmbESASession.SelectedIndex = k; bSel=true;}
+				}
+				if (!bSel) {
+					bESASessionCheckNew = true;
+					cmbESASession.SelectedIndex = cmbESASession.Items.Add(strNewDatabaseESASession);
+				}
+			}
+		}
 
-                    if (row.Cells["colOrtemsUsr"].Value == null || row.Cells["colOrtemsUsr"].Value.ToString() == string.Empty)
-                    {
-                        MessageBox.Show("Specificare il nome del database Utenti di Ortems.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colOrtemsUsr"];
-                        dgvApplication.BeginEdit(true);
-                        bOK = false;
-                    }
-                    else if (row.Cells["colOrtemsUsr"].Value.ToString().Length > 15)
-                    {
-                        MessageBox.Show("Il nome del database Utenti di Ortems non può superare i 15 caratteri", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colOrtemsUsr"];
-                        dgvApplication.BeginEdit(true);
-                        bOK = false;
-                    }
+		private void btnNewESAFramework_Click(object sender, System.EventArgs e) {
+			dlgNewDatabase f = new dlgNewDatabase(Options);
+			f.Prefix = Program.DefaultDatabaseESAFramework + "_";
+			f.DatabaseRet = strNewDatabaseESAFramework;
+			DialogResult ret = f.ShowDialog();
+			bool bSel = false;
+			if (ret == DialogResult.OK) {
+				strNewDatabaseESAFramework = f.DatabaseRet;
+				//controllo sel item esistente
+				for (int k=0; k<cmbESAFramework.Items.Count; k++) {
+					if (cmbESAFramework.Items[k].ToString() == strNewDatabaseESAFramework) {cmbESAFramework.SelectedIndex = k; bSel=true;}
+				}
+				if (!bSel) {
+					cmbESAFramework.SelectedIndex = cmbESAFramework.Items.Add(strNewDatabaseESAFramework);
+				}
+			}
+		}
 
-                    if (row.Cells["colOrtemsEnv"].Value == null || row.Cells["colOrtemsEnv"].Value.ToString() == string.Empty)
-                    {
-                        MessageBox.Show("Specificare il nome del database Tecnico di Ortems.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        Cursor.Current = Cursors.Default;
-                        dgvApplication.CurrentCell = row.Cells["colOrtemsEnv"];
-                        dgvApplication.BeginEdit(true);
-                        bOK = false;
-                    }
-                    else
-                    {
-                        if (row.Cells["colOrtemsEnv"].Value.ToString().Length > 15)
-                        {
-                            MessageBox.Show("Il nome del database Tecnico di Ortems non può superare i 15 caratteri", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            Cursor.Current = Cursors.Default;
-                            dgvApplication.CurrentCell = row.Cells["colOrtemsEnv"];
-                            dgvApplication.BeginEdit(true);
-                            bOK = false;
-                        }
+		private void HideDropDownList(ComboBox cb) {
+			try {
+				SendMessage(cb.Handle, CB_SHOWDROPDOWN, (IntPtr)0, IntPtr.Zero);
+			}
+			catch {}
+		}
 
-                        //controllo che il database tecnico sia specializzato
-                        if ((IsChecked("colCheck", row)) && row.Cells["colOrtemsEnv"].Value.ToString().CompareTo(Program.DefaultDatabaseOrtemsEnv) == 0)
-                        {
-                            MessageBox.Show(string.Format("Il nome del database Tecnico di Ortems deve essere specializzato. Motivo:{0} non valido."
-                                                                 , Program.DefaultDatabaseOrtemsEnv), Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            Cursor.Current = Cursors.Default;
-                            dgvApplication.CurrentCell = row.Cells["colOrtemsEnv"];
-                            dgvApplication.BeginEdit(true);
-                            bOK = false;
-                        }
-                    }
-                }
-            }
-            return bOK;
-        }
+		private void ShowDropDownList(ComboBox cb) {
+			try {
+				SendMessage(cb.Handle, CB_SHOWDROPDOWN, (IntPtr)1, IntPtr.Zero);
+			}
+			catch {}
+		}
+		private void Form1_Load(object sender, System.EventArgs e) {
+			wizardSetup.Refresh();
+			Refresh();
+		}
 
-        private bool CheckTipoApplicazione(DataGridViewRow row)
-        {
-            bool bOK = true;
-            if (row.Cells["colTipoDB"].Value == null)
-                {
-                MessageBox.Show("Specificare il tipo dell'applicazione.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                Cursor.Current = Cursors.Default;
-                dgvApplication.CurrentCell = row.Cells["colTipoDB"];
-                dgvApplication.BeginEdit(true);
-                bOK = false;
-            }
-            return bOK;
-        }
+		private void cbWinAut_CheckedChanged(object sender, System.EventArgs e) {
+			txtUser.Enabled = !cbWinAut.Checked;
+			txtPwd.Enabled = !cbWinAut.Checked;
+			if (!cbWinAut.Checked) txtPwd.Focus();
+		}
 
-        private void wizardSetup_AfterSwitchPages(object sender, EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
-        {
-            EsaWizard.Controls.WizardPage pageNext = wizardSetup.Pages[e.NewIndex];
-            //Versione DedicataESIGIPClientOrtems--> salta all'indietro le pagine che in avanti passano da sole
-            if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems && e.NewIndex < e.OldIndex &&
-                (pageNext == pageTipoInstallazione || pageNext == pageTipoIntegrazioneESigip || pageNext == pageDirectory || pageNext == pageDatabaseApp))
-            {
-                wizardSetup.Back();
-            }
+		#region DataGridViewCombos Population
 
-            //da pagina "Benvenuti" 
-            if (pageNext == pageWelcome)            {  AfterSwitchFromWelcome(e); return; }
-            //da pagina "Tipo installazione" 
-            if (pageNext == pageTipoInstallazione && e.NewIndex > e.OldIndex)    {       AfterSwitchFromTipoInstallazione2Next(e); return;        }
-            //da pagina "Tipologia integrazione opzioni" 
-            if (pageNext == pageTipoIntegrazioneESigip || pageNext == pageTipoIntegrazioneEFiscali)
-            { if (e.NewIndex > e.OldIndex)       {        AfterSwitchFromTipoIntegrazione2Next(e); return;         }}
-            //da pagina "Tipologia integrazione opzioni" indietro
-            if (pageNext == pageTipoIntegrazioneESigip || pageNext == pageTipoIntegrazioneEFiscali)
-            {                if (e.NewIndex < e.OldIndex)                {                    AfterSwitchFromTipoIntegrazione2Previous(e); return;                 }            }
-             //direttori
-            if (pageNext == pageDirectory && e.NewIndex > e.OldIndex)                {                    AfterSwitchFromDirectory2Next(e); return;               }
-            //connection db
-            if (pageNext == pageConnectDB && e.NewIndex > e.OldIndex)                {     AfterSwitchFromConnectDB2Next(e); return;                }
-            //database di base (eg_sessioni, esigip_decodifiche, esigip_utenteunico)
-            if (pageNext == pageDatabaseSys && e.NewIndex > e.OldIndex)             {      AfterSwitchFromDatabaseSys2Next(e); return;               }
-            //database esigip
-            if (pageNext == pageDatabaseApp && e.NewIndex > e.OldIndex)       {                        AfterSwitchFromDatabase2Next(e); return;            }
-            //fase di progress
-            if (pageNext == pageProgress && e.NewIndex > e.OldIndex)               {               AfterSwitchFromProgress2Next(e); return;              }
-            //chiusura--> pageFinish
-            if (pageNext == pageFinish)            {                AfterSwitchFromFinish2Next(e);            }
-        }
+		private void SetDataGridViewComboValue(DataGridViewComboBoxColumn cbCol, DataGridViewCell cell, string strValue) {
+			BindingList<KeyValuePair<string, string>> source = new BindingList<KeyValuePair<string, string>>();
+			source.Add(new KeyValuePair<string, string>("eSigip", "E/Manufacturing"));
+			source.Add(new KeyValuePair<string, string>("eFiscali", "e/Fiscali"));
+			colTipoDB.DataSource = source;
+			colTipoDB.ValueMember = "Key";
+			colTipoDB.DisplayMember = "Value";
+			foreach (object o in source) {
+				if (o.ToString().CompareTo(strValue) != 0) {
+					cell.Value = strValue;
+					break;
+				}
+			}
+		}
 
-        private void AfterSwitchFromWelcome(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
-        {
-        }
+		private void SetDataGridViewComboAziendaEValue(DataGridViewCell cell, string strCodAzienda) {
+			ComboItemAzienda item=null;
+			foreach (object o in colAziendaE.Items) {
+				if (o != null && o is ComboItemAzienda) {
+					item = (ComboItemAzienda)o;
+					if (item.CodAzienda == strCodAzienda) {
+						cell.Value = item.ToString(); break;
+					}
+				}
+			}
+			if ((cell.Value == null) && (item != null) && (!string.IsNullOrEmpty(item.ToString()))) cell.Value = item.ToString();
+		}
+    
+		private void btnNewRow_Click(object sender, System.EventArgs e) {
+			int k = dgvApplication.Rows.Add();
+			dgvApplication.Rows[k].Selected = true;
+			dgvApplication.Rows[k].Cells["colCheck"].Value = true;
+			if (rbTipoInstESIGIP.Checked) {
+				dgvApplication.Rows[k].Cells["colTipoDB"].Value = Program.TipoDatabase.eSigip;
+				dgvApplication.Rows[k].Cells["colTipoDB"].ReadOnly = true;
+				dgvApplication.CurrentCell = dgvApplication.Rows[k].Cells["colCodAzienda"];
+				dgvApplication.Rows[k].Cells["colCodAppl"].Value = "eSigip";
+				dgvApplication.Rows[k].Cells["colDescrAppl"].Value = "Applicazione eSigip";
+				if (checkOrtems.Checked) {
+					dgvApplication.Rows[k].Cells["colOrtemsUsr"].Value = Program.DefaultDatabaseOrtemsUsr;
+					dgvApplication.Rows[k].Cells["colOrtemsConf"].Value = Program.DefaultDatabaseOrtemsConf;
+					dgvApplication.Rows[k].Cells["colOrtemsEnv"].Value = Program.DefaultDatabaseOrtemsEnv;
+				}
+				dgvApplication.Rows[k].Cells["colPrecaricaDatiESigip"].Value = Program.DefaultData.ToUpdate;
+				dgvApplication.Rows[k].Cells["colTipoMenu"].Value = Program.TipoMenu.Full;
+			}
+			else if (rbTipoInstEFISCALI.Checked) {
+				dgvApplication.Rows[k].Cells["colTipoDB"].Value = Program.TipoDatabase.eFiscali;
+				dgvApplication.Rows[k].Cells["colTipoDB"].ReadOnly = true;
+				dgvApplication.CurrentCell = dgvApplication.Rows[k].Cells["colCodAppl"];
+			}
+			else {
+				dgvApplication.Rows[k].Cells["colTipoDB"].Value = Program.TipoDatabase.eSigip;
+				dgvApplication.CurrentCell = dgvApplication.Rows[k].Cells["colTipoDB"];
+			}
 
-        private void AfterSwitchFromTipoInstallazione2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
-        {
-            //controllo se si è andati prima indietro,poichè non è stato ancora selezionato il tipo installazione e e poi avanti e quindi si ripete l'operazione della pagina tipoistallazione
-            if (!rbTipoInstCom.Checked && !rbTipoInstESIGIP.Checked && !rbTipoInstEFISCALI.Checked)
-            {
-                if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.Comune)
-                {
-                    rbTipoInstCom.Checked = true;
-                    wizardSetup.Next();
-                }
-                else if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIP ||
-                         Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems)
-                {
-                    rbTipoInstESIGIP.Checked = true;
-                    wizardSetup.Next();
-                }
-                else if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataEFISCALI)
-                {
-                    rbTipoInstEFISCALI.Checked = true;
-                    wizardSetup.Next();
-                }
-            }
-            else if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems &&
-                     rbTipoInstESIGIP.Checked && e.NewIndex > e.OldIndex)
-            {
-                wizardSetup.Next();
-            }
-        }
+			dgvApplication.BeginEdit(true);
+		}
 
-        private void AfterSwitchFromTipoIntegrazione2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
-        {
-            if (rbTipoInstESIGIP.Checked)
-            {
+		private void btnDelRow_Click(object sender, System.EventArgs e) {            
+			bool ok;
+			int i = 0;
+			foreach (DataGridViewRow srow in dgvApplication.SelectedRows) {
+				i++;
+				ok = false;
+				bool bExist;
+				// BUG 12599 - se il campo ha un valore null va in errore
+				if ((srow.Cells["colExist"].Value == null) || (((bool)srow.Cells["colExist"].Value) == false)) bExist = false; else bExist = true;
+				if (bExist) {
+					ok = DeleteDatabaseApplicativi(srow);
+				}
+				if (!ok) {
+					dgvApplication.Rows.Remove(srow);
+				}
+			}
+			if (i == 0) MessageBox.Show("Nessuna azienda selezionata",Program.MESSAGE_CAPTION,MessageBoxButtons.OK);
+		}
 
-                if (!rbIntegratoConE.Checked && !rbStandAlone.Checked && !rbMetropolis.Checked && !rbExploit.Checked)
-                {
-                    if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.NonDefinito)
-                    {
-                        if (this.Options.RegDBServer.Length > 0)
-                            this.rbIntegratoConE.Checked = true;
-                        else
-                            this.rbStandAlone.Checked = true;
-                    }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE)
-                    {
-                        rbIntegratoConE.Checked = true;
-                        wizardSetup.Next();
-                    }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.StandAlone)
-                    {
-                        rbStandAlone.Checked = true;
-                        wizardSetup.Next();
-                    }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.Metropolis)
-                    {
-                        rbMetropolis.Checked = true;
-                        wizardSetup.Next();
-                    }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.Exploit)
-                    {
-                        rbExploit.Checked = true;
-                        wizardSetup.Next();
-                    }
-                }
-            }
-            else if (rbTipoInstEFISCALI.Checked)
-            {
-                if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.NonDefinito)
-                {
-                    if (this.Options.RegDBServer.Length > 0)
-                    {
-                        rbIntegratoConEEFiscali.Checked = true;
-                        Options.DefaulTipoIntegrazione = SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE;
-                    }
-                    else
-                        this.rbStandAloneEFiscali.Checked = true;
-                }
-            }
-            if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems)
-            {
-                wizardSetup.Next();
-            }
-        }
+		private static string SqlLiteral(string value) {
+			return value == null ? null : value.Replace("'", "''");
+		}
 
-        private void AfterSwitchFromTipoIntegrazione2Previous(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
-        {
-            if (!rbTipoInstESIGIP.Checked && !rbTipoInstEFISCALI.Checked)
-            {
-                wizardSetup.Back();
-            }
-        }
+		private static string SqlDynamicIdentifier(string value) {
+			return value == null ? null : value.Replace("]", "]]").Replace("'", "''");
+		}
 
-        private void AfterSwitchFromDirectory2Next(EsaWizard.Controls.Wizard.AfterSwitchPagesEventArgs e)
-        {
-            if (txtDirScript.Text.Length == 0)
-                txtDirScript.Text = Options.PathScript;
+		private bool DeleteDatabaseApplicativi(DataGridViewRow srows) {
+			bool ret = false;
+			if (MessageBox.Show("Sei sicuro di voler eliminare questa azienda? Verranno eliminati i database dalla base dati.", Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo) == DialogResult.Yes) {
+				string strError=null;
+				OleDbConnection cn = null;
+				SqlUtil.ExtendedScriptSqlError extSQLError = SqlUtil.ExtendedScriptSqlError.NO_EXT_ERROR;
+				OleDbTransaction transaction = null;
+				try {
+					cn = new OleDbConnection();
+					Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+					if (!SqlUtil.ConnectSQLServer(ref cn, strCurrentServer, Options.User, Options.Password, Options.BWinAut, ref strError)) throw new Exception("Errore durante la connessione al server:" + strError);
+					transaction = cn.BeginTransaction();
 
-            if (txtDirTemp.Text.Length == 0)
-                txtDirTemp.Text = Options.PathTemp;
+					string strSQLDelete = @"
+					/* */ 
+					use {DB_ESAFRAMEWORK}        			
+					/* */ 
+					DELETE FROM FW_Companies where Code = '{COD_COMPANY}' 
+					/* */ 
+					DELETE FROM FW_ApplicationsCompanies where ApplicationCode = 'eSigip' and CompanyCode = '{COD_COMPANY}' 
+					/* */ 
+					DELETE FROM FW_SubModuleCompany where ApplicationCode = 'eSigip' and CompanyCode = '{COD_COMPANY}' 
+					/* */ 
+					if (db_id('{DB_COMPANY}') is not null) 
+					/* */ 
+					begin 
+					/* */ 
+						EXEC ('DROP DATABASE [{DB_COMPANY_ID}]') 
+					/* */ 
+					end 
+					/* */ 
+					if (db_id('{DB_ENV}') is not null) 
+					/* */ 
+					begin 
+					/* */ 
+						EXEC ('DROP DATABASE [{DB_ENV_ID}]') 
+					/* */ 
+					end
+					/* */ 
+					";
+					strSQLDelete = strSQLDelete.Replace("{DB_ESAFRAMEWORK}", strCurrentDatabaseESAFramework).Replace("\t","").Replace(Environment.NewLine,string.Empty).Replace("\r",string.Empty);							
+					string strCodAzienda = (string)srows.Cells["colCodAzienda"].Value;
+					string strDatabaseAzienda = (string)srows.Cells["colDBAzienda"].Value;
+					string strOrtemsEnv = (string)srows.Cells["colOrtemsEnv"].Value;
+					strSQLDelete = strSQLDelete.Replace("{COD_COMPANY}", SqlLiteral(strCodAzienda)).Replace("\t",string.Empty).Replace(Environment.NewLine,string.Empty).Replace("\r", string.Empty);
+					strSQLDelete = strSQLDelete.Replace("{DB_COMPANY}", SqlLiteral(strDatabaseAzienda)).Replace("{DB_COMPANY_ID}", SqlDynamicIdentifier(strDatabaseAzienda)).Replace("\t",string.Empty).Replace(Environment.NewLine,string.Empty).Replace("\r", string.Empty);
+					strSQLDelete = strSQLDelete.Replace("{DB_ENV}", SqlLiteral(strOrtemsEnv)).Replace("{DB_ENV_ID}", SqlDynamicIdentifier(strOrtemsEnv)).Replace("\t",string.Empty).Replace(Environment.NewLine,string.Empty).Replace("\r", string.Empty);
+					if (!SqlUtil.ExecCommand(cn, strCurrentDatabaseESAFramework, Options, true, strSQLDelete, ref strError, ref extSQLError)) throw new Exception("Errore durante l'eliminazione azienda: " + strError + "strSQL=[" + strSQLDelete + @"]");
+					transaction.Commit();
+				}
+				catch(Exception ex) {
+					if (transaction != null) transaction.Rollback();
+					MessageBox.Show(ex.Message, Program.MESSAGE_CAPTION,
+						MessageBoxButtons.OK, MessageBoxIcon.Warning ); 
+					ret = true;
+				}
+				finally {
+					InitErrorLog(strCurrentDatabaseESAFramework);
+					WriteErrorLog("Si è verificato un errore in eliminazione:",strError);
+					if (transaction != null) {transaction.Dispose(); transaction=null;}
+					SqlUtil.DisconnectSQLServer(ref cn);
+					Cursor.Current = System.Windows.Forms.Cursors.Default;
+				}
+			}
+			else {
+				ret = true;
+			}
+			return ret;
+		}
 
-            if (Options.DefaultTipoInstallazione == SetupDatabaseOptions.enTipoInstallazione.DedicataESIGIPClientOrtems)
-            {
-                wizardSetup.Next();
-            }
-        }
-    }
+		private void btnBrowseDirScript_Click(object sender, System.EventArgs e) {
+			if (txtDirScript.Text.Length == 0) folderBrowserDialog1.SelectedPath = System.Environment.CurrentDirectory;
+			else
+ 				folderBrowserDialog1.SelectedPath = txtDirScript.Text;
+			if (folderBrowserDialog1.ShowDialog() == DialogResult.OK) txtDirScript.Text = folderBrowserDialog1.SelectedPath;
+		}
+
+		private void btnBrowseDirTemp_Click(object sender, System.EventArgs e) {
+			if (txtDirTemp.Text.Length == 0) folderBrowserDialog1.SelectedPath = System.Environment.CurrentDirectory;
+			else
+				folderBrowserDialog1.SelectedPath = txtDirTemp.Text;
+			if (folderBrowserDialog1.ShowDialog() == DialogResult.OK) txtDirTemp.Text = folderBrowserDialog1.SelectedPath;
+		}
+
+		#endregion
+	}
 }
