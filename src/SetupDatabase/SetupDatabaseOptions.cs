@@ -32,8 +32,8 @@ namespace SetupDatabase
         public const string ESIGIP_DIRECTORY = "eSigip";
         public const string ESIGIP_DLL_DIRECTORY = "bin";
 
-        public const string EDatabaseRegistryKey32 = @"HKEY_LOCAL_MACHINE\Software\ALRILIX Software\e\BaseDati\";
-        public const string EDatabaseRegistryKey64 = @"HKEY_LOCAL_MACHINE\Software\Wow6432Node\ALRILIX Software\e\BaseDati\";
+        public const string EDatabaseRegistryKey32 = @"HKEY_LOCAL_MACHINE\Software\ESA Software\e\BaseDati\";
+        public const string EDatabaseRegistryKey64 = @"HKEY_LOCAL_MACHINE\Software\Wow6432Node\ESA Software\e\BaseDati\";
 
         #endregion
 
@@ -163,13 +163,13 @@ namespace SetupDatabase
                 {
                     try
                     {
-                        path = Convert.ToString(Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\ALRILIX Software\e/sigip",
+                        path = Convert.ToString(Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\ESA Software\e/sigip",
                                                                   "PercorsoInstallazione",
                                                                   @"c:\programmi\e\exe\esigip"));
                         // alcune versioni vecchie di esigip hanno scritto solo nella parte 32 bit, controllo anche se
                         // devo cercare sotto wow6432node
                         if (path == null || (path != null && path.Length == 0))
-                            path = Convert.ToString(Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Wow6432Node\ALRILIX Software\e/sigip",
+                            path = Convert.ToString(Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Wow6432Node\ESA Software\e/sigip",
                                                                      "PercorsoInstallazione",
                                                                      @"c:\programmi\e\exe\esigip"));
                     }

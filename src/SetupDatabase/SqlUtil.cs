@@ -1256,7 +1256,7 @@ namespace SetupDatabase
                                               string companyEId, 
                                               string companyEDB, 
                                               string companyManufactDescripton, 
-                                              string databaseALRILIXFramework, 
+                                              string databaseESAFramework, 
                                               string pathTemp, 
                                               bool chkOrtems, 
                                               ref string errMsg,
@@ -1282,7 +1282,7 @@ namespace SetupDatabase
                     if (update != null)
                         update(0.66);
                     
-                    if (UpdateDb(connection, databaseManufactNew, manufactIdNew, manufactIdOrigin, companyEId, companyEDB, companyManufactDescripton, databaseALRILIXFramework, envDb, ref errMsg))
+                    if (UpdateDb(connection, databaseManufactNew, manufactIdNew, manufactIdOrigin, companyEId, companyEDB, companyManufactDescripton, databaseESAFramework, envDb, ref errMsg))
                     {
                         if (update != null)
                             update(1);
@@ -1300,7 +1300,7 @@ namespace SetupDatabase
                                      string companyEId, 
                                      string companyEDB, 
                                      string companyManufactDescripton, 
-                                     string databaseALRILIXFramework, 
+                                     string databaseESAFramework, 
                                      string envDbOrtmes, 
                                      ref string errMsg)
         {
@@ -1334,71 +1334,71 @@ namespace SetupDatabase
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_Companies   ( Code, Description, ActivationKey, DBName, ECompanyCodeLink ) ";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_Companies   ( Code, Description, ActivationKey, DBName, ECompanyCodeLink ) ";
                 strQueryUpdate = strQueryUpdate + " SELECT " + SqlUtil.SQLFmt(manufactIdNew) + " , " + SqlUtil.SQLFmt(companyManufactDescripton) + ", NULL, " + SqlUtil.SQLFmt(databaseManufactNew) + ", " + SqlUtil.SQLFmt(companyEId);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_ApplicationsCompanies ( ApplicationCode, CompanyCode ) ";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_ApplicationsCompanies ( ApplicationCode, CompanyCode ) ";
                 strQueryUpdate = strQueryUpdate + " SELECT 'eSigip', " + SqlUtil.SQLFmt(manufactIdNew);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_SubModuleCompany ";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_SubModuleCompany ";
                 strQueryUpdate = strQueryUpdate + " SELECT ApplicationCode, SubModuleId, " + SqlUtil.SQLFmt(manufactIdNew) + " , State ";
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_SubModuleCompany";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_SubModuleCompany";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_CompanyConfigurations ";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_CompanyConfigurations ";
                 strQueryUpdate = strQueryUpdate + " SELECT Name, " + SqlUtil.SQLFmt(manufactIdNew) + " , ConfigurationValue";
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_CompanyConfigurations";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_CompanyConfigurations";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_CompanyMenu";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_CompanyMenu";
                 strQueryUpdate = strQueryUpdate + " SELECT MenuCode, " + SqlUtil.SQLFmt(manufactIdNew);
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_CompanyMenu";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_CompanyMenu";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_CompanyPreferred";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_CompanyPreferred";
                 strQueryUpdate = strQueryUpdate + " SELECT PreferredCode, " + SqlUtil.SQLFmt(manufactIdNew);
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_CompanyPreferred";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_CompanyPreferred";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_LinkedForm ";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_LinkedForm ";
                 strQueryUpdate += "(ApplicationCode, BusinessName, ElementAlias, FieldAlias, Standard, FormIdentity, CompanyCode, UserId, Data) ";
                 strQueryUpdate = strQueryUpdate + " SELECT ApplicationCode, BusinessName, ElementAlias, FieldAlias, Standard, FormIdentity, " + SqlUtil.SQLFmt(manufactIdNew) + ", UserId, Data ";
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_LinkedForm";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_LinkedForm";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = "INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_ProcessLinkerItem";
+                strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_ProcessLinkerItem";
                 strQueryUpdate = strQueryUpdate + " SELECT ApplicationCode, " + SqlUtil.SQLFmt(manufactIdNew) + ", FormId, ProcessId, Parameters";
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_ProcessLinkerItem";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_ProcessLinkerItem";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
-                strQueryUpdate = ("INSERT INTO " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_QueryLookUp ");
+                strQueryUpdate = ("INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_QueryLookUp ");
                 strQueryUpdate += "(ApplicationCode, BusinessName, ElementAlias, FieldAlias, Standard, FormIdentity, CompanyCode, UserId, Data)";
                 strQueryUpdate = strQueryUpdate + " SELECT ApplicationCode, BusinessName, ElementAlias, FieldAlias, Standard, FormIdentity," + SqlUtil.SQLFmt(manufactIdNew) + ", UserId, Data";
-                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseALRILIXFramework) + ".dbo.FW_QueryLookUp";
+                strQueryUpdate = strQueryUpdate + " FROM " + QuoteName(databaseESAFramework) + ".dbo.FW_QueryLookUp";
                 strQueryUpdate = strQueryUpdate + " WHERE CompanyCode = " + SqlUtil.SQLFmt(manufactIdOrigin);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;

@@ -14,7 +14,7 @@ namespace SetupDatabase
         public SetupDatabaseOptions Options { get { return options; } }
 
         private OleDbConnection connection = new OleDbConnection();
-        private string databaseALRILIXFramework = String.Empty;
+        private string databaseESAFramework = String.Empty;
         private string databaseESYS = String.Empty;
         private string companyESelected = String.Empty;
         private bool chkOrtmens;
@@ -26,7 +26,7 @@ namespace SetupDatabase
             this.InitializeComponent();
         }
 
-        public frmDuplicationCompany(OleDbConnection con, string strDatabaseALRILIXFramework, string strDatabaseESYS,string strPathESigip, bool chkOrt)
+        public frmDuplicationCompany(OleDbConnection con, string strDatabaseESAFramework, string strDatabaseESYS,string strPathESigip, bool chkOrt)
         {
             this.InitializeComponent();
 
@@ -36,7 +36,7 @@ namespace SetupDatabase
             txtPerc.Visible = false;
 
             this.connection = con;
-            this.databaseALRILIXFramework = strDatabaseALRILIXFramework;
+            this.databaseESAFramework = strDatabaseESAFramework;
             this.databaseESYS = strDatabaseESYS;
             this.chkOrtmens = chkOrt;
             GetManufactECompanies();
@@ -103,7 +103,7 @@ namespace SetupDatabase
             }
 
             //Esecuzione duplicazione
-            if (!SqlUtil.ExecuteDuplication(connection, companyId, companyManufactEId, companyDBManufactId, companyManufactId, companyEId, companyEDb, companyDescription, databaseALRILIXFramework,this.txtPathTemp.Text,chkOrtmens, ref message, UpdateProgressBar))
+            if (!SqlUtil.ExecuteDuplication(connection, companyId, companyManufactEId, companyDBManufactId, companyManufactId, companyEId, companyEDb, companyDescription, databaseESAFramework,this.txtPathTemp.Text,chkOrtmens, ref message, UpdateProgressBar))
             {
                 MessageBox.Show("Errore in fase di duplica azienda " + message, Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 lblStateDup.Visible = false;
@@ -169,7 +169,7 @@ namespace SetupDatabase
                 s.Append(" where FW_Companies.DBName is not null ");
                 s.Append(" order by FW_Companies.Code");
 
-                this.connection = SqlUtil.ChangeDatabase(connection, this.databaseALRILIXFramework);
+                this.connection = SqlUtil.ChangeDatabase(connection, this.databaseESAFramework);
 
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
@@ -319,7 +319,7 @@ namespace SetupDatabase
                 s.Append(" where FW_Companies.ECompanyCodeLink = ?");
                 s.Append(" order by FW_Companies.Code");
 
-                this.connection = SqlUtil.ChangeDatabase(connection, this.databaseALRILIXFramework);
+                this.connection = SqlUtil.ChangeDatabase(connection, this.databaseESAFramework);
 
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
@@ -585,7 +585,7 @@ namespace SetupDatabase
             // 
             // pictureBox1
             // 
-            this.pictureBox1.Image = global::SetupDatabase.Properties.Resources.alrilix;
+            this.pictureBox1.Image = global::SetupDatabase.Properties.Resources.esa;
             this.pictureBox1.Location = new System.Drawing.Point(544, 12);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new System.Drawing.Size(121, 64);

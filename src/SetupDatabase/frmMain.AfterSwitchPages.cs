@@ -76,7 +76,7 @@ namespace SetupDatabase
                         cmdInstallaMSDE.Visible = true;
                         labInstMSDEInfo.Visible = true;
 
-                        string startMSDEEFISCALI = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ALRILIX Software\\eFiscali", "StartMSDEEFISCALI", string.Empty);
+                        string startMSDEEFISCALI = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ESA Software\\eFiscali", "StartMSDEEFISCALI", string.Empty);
                         bool bContinueAfterMSDEInstalled = startMSDEEFISCALI == "1";
                         if (bContinueAfterMSDEInstalled)
                         {
@@ -150,7 +150,7 @@ namespace SetupDatabase
                             // Compare solo una volta questa finestrella
                             try
                             {
-                                Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\Software\\ALRILIX Software\\eFiscali", "StartMSDEEFISCALI", string.Empty);
+                                Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\Software\\ESA Software\\eFiscali", "StartMSDEEFISCALI", string.Empty);
                             }
                             catch { }
                         }
@@ -308,7 +308,7 @@ namespace SetupDatabase
             }
             else
             {
-                // non esiste l'ALRILIXSessions scelto - lo prendo dal database e faccio i controlli
+                // non esiste l'ESAFramework scelto - lo prendo dal database e faccio i controlli
                 if (this.bPopolaDatabaseApp)
                 {
                     this.dgvApplication.Rows.Clear();

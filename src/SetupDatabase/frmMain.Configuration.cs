@@ -371,7 +371,7 @@ namespace SetupDatabase
 			}
 			else
 			{
-				MessageBox.Show("Funzione duplica azienda non utilizzabile avendo impostato precedentemente \r\nla creazione di nuovo AlrilixFramework - AlrilixSession", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show("Funzione duplica azienda non utilizzabile avendo impostato precedentemente \r\nla creazione di nuovo ESAFramework - ESASession", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 		}
 		#endregion

@@ -560,7 +560,7 @@ namespace SetupDatabase
 			this.btnNewESASession.Name = "btnNewESASession";
 			this.btnNewESASession.Size = new System.Drawing.Size(142, 23);
 			this.btnNewESASession.TabIndex = 17;
-			this.btnNewESASession.Text = "Nuovo ALRILIXSession...";
+			this.btnNewESASession.Text = "Nuovo ESASession...";
 			this.btnNewESASession.UseVisualStyleBackColor = true;
 			this.btnNewESASession.Click += new System.EventHandler(this.btnNewESASession_Click);
 			// 
@@ -570,7 +570,7 @@ namespace SetupDatabase
 			this.btnNewESAFramework.Name = "btnNewESAFramework";
 			this.btnNewESAFramework.Size = new System.Drawing.Size(142, 23);
 			this.btnNewESAFramework.TabIndex = 19;
-			this.btnNewESAFramework.Text = "Nuovo ALRILIXFramework...";
+			this.btnNewESAFramework.Text = "Nuovo ESAFramework...";
 			this.btnNewESAFramework.UseVisualStyleBackColor = true;
 			this.btnNewESAFramework.Click += new System.EventHandler(this.btnNewESAFramework_Click);
 			// 
@@ -601,7 +601,7 @@ namespace SetupDatabase
 			this.label4.Name = "label4";
 			this.label4.Size = new System.Drawing.Size(132, 13);
 			this.label4.TabIndex = 13;
-			this.label4.Text = "Database ALRILIXFramework:";
+			this.label4.Text = "Database ESAFramework:";
 			// 
 			// label6
 			// 
@@ -610,7 +610,7 @@ namespace SetupDatabase
 			this.label6.Name = "label6";
 			this.label6.Size = new System.Drawing.Size(117, 13);
 			this.label6.TabIndex = 12;
-			this.label6.Text = "Database ALRILIXSession:";
+			this.label6.Text = "Database ESASession:";
 			// 
 			// gbLinkE
 			// 
@@ -960,7 +960,7 @@ namespace SetupDatabase
 			this.labelPath.Name = "labelPath";
 			this.labelPath.Size = new System.Drawing.Size(63, 13);
 			this.labelPath.TabIndex = 0;
-			this.labelPath.Text = "© Example Software";
+			this.labelPath.Text = "© ESA Software";
 			// 
 			// groupOptions
 			// 

@@ -277,9 +277,9 @@ namespace SetupDatabase {
 		private void cmdInstallaMSDE_Click(object sender, System.EventArgs e) {
 			if (Options.StrFileSetupMSDE.Length > 0 || Options.StrFileSetupSSE.Length > 0) {
 				if (Environment.OSVersion.Platform == PlatformID.Win32Windows) {
-					if (MessageBox.Show("L'installazione di MSDE potrebbe richiedere il riavvio del pc.\r\nQuesto programma verrà ora interrotto e sarà necessario rieseguirlo manualmente ad installazione di MSDE terminata\r\n (Start / Programmi / Fabrikam / eFiscali_3 Configurazione Database) \r\nVuoi continuare?",Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No) return ; 
+					if (MessageBox.Show("L'installazione di MSDE potrebbe richiedere il riavvio del pc.\r\nQuesto programma verrà ora interrotto e sarà necessario rieseguirlo manualmente ad installazione di MSDE terminata\r\n (Start / Programmi / ESA Software / eFiscali_3 Configurazione Database) \r\nVuoi continuare?",Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No) return ; 
 				}
-				else if (MessageBox.Show("L'installazione di SQL Express potrebbe richiedere il riavvio del pc.\r\nQuesto programma verrà ora interrotto e sarà necessario rieseguirlo manualmente ad installazione terminata\r\n (Start / Programmi / Fabrikam / eFiscali_3 Configurazione Database) \r\nVuoi continuare?",Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No) return ; 
+				else if (MessageBox.Show("L'installazione di SQL Express potrebbe richiedere il riavvio del pc.\r\nQuesto programma verrà ora interrotto e sarà necessario rieseguirlo manualmente ad installazione terminata\r\n (Start / Programmi / ESA Software / eFiscali_3 Configurazione Database) \r\nVuoi continuare?",Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No) return ; 
 				Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 				Process p=null;
 				try {
@@ -290,7 +290,7 @@ namespace SetupDatabase {
 						p.StartInfo.ErrorDialog = true;
 						if (p.Start()) {
 							try {
-								Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\Fabrikam\eFiscali", "StartMSDEEFISCALI", "1");
+								Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\ESA Software\eFiscali", "StartMSDEEFISCALI", "1");
 							} catch {}
 							p.Close(); p.Dispose();
 							System.Windows.Forms.Application.Exit();
@@ -302,7 +302,7 @@ namespace SetupDatabase {
 						p.StartInfo.ErrorDialog = true;
 						if (p.Start()) {
 							try {
-								Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\Fabrikam\eFiscali", "StartMSDEEFISCALI", "1");
+								Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\ESA Software\eFiscali", "StartMSDEEFISCALI", "1");
 							} catch {}
 							p.Close(); p.Dispose();
 							System.Windows.Forms.Application.Exit();

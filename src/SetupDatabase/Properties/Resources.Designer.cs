@@ -17,9 +17,9 @@ namespace SetupDatabase.Properties
             }
         }
 
-        internal static global::System.Drawing.Bitmap alrilix
+        internal static global::System.Drawing.Bitmap esa
         {
-            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("alrilix"); }
+            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("esa"); }
         }
     }
 }
