@@ -18,7 +18,7 @@ namespace SetupDatabase.Tests
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseSys(a, integratoE: true);
-				s.Clic("bntUteUnico");
+				s.Clic("btnUteUnico");
 				Assert.StartsWith("Errore in abilitazione utente unico di database. Motivo:", s.Messaggi.Last());
 			}
 			a.CreaDatabaseE();
@@ -30,8 +30,8 @@ namespace SetupDatabase.Tests
 					Assert.Equal("LICENZIATARIO_BASE (Server: SRVTEST Sistema: eSYS Ver: 09.05.00.00)", sys.Get<ComboBox>("cmbLicenziatarioE").SelectedItem.ToString());
 					Assert.StartsWith("Attenzione, si sta tentando di installare E/Manufacturing integrato ad E/ ", sys.Avanti());
 					Assert.Same(sys.Pagina("pageDatabaseSys"), sys.W.SelectedPage);
-					sys.Clic("bntUteUnico");
-					sys.Clic("bntUteUnico");
+					sys.Clic("btnUteUnico");
+					sys.Clic("btnUteUnico");
 					Assert.StartsWith("Abilitazione utente unico DB su e/ avvenuta con successo.", sys.Messaggi.Last());
 					Assert.Equal("1", a.Valore("eSESSIONI", "select count(1) from TS_PARAMETRI_GLOBALI where cod_parametro = 'flg_utenteunico_db' and des_valore = '1'"));
 				});
@@ -118,7 +118,7 @@ namespace SetupDatabase.Tests
 						node.TreeView.SelectedNode = node;
 						Sessione.Campo<Button>(t, "btnOK").PerformClick();
 					};
-					Sessione.Campo<Button>(f, "btOk").PerformClick();
+					Sessione.Campo<Button>(f, "btnBrowsePathTemp").PerformClick();
 					Assert.Equal(backup + "/", Sessione.Campo<TextBox>(f, "txtPathTemp").Text.Replace('\\', '/'));
 
 					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();

@@ -97,7 +97,7 @@ namespace SetupDatabase
         private string appPath;
         private string pathTemp;
 
-        private enTipoIntegrazione defaulTipoIntegrazione = enTipoIntegrazione.NonDefinito;
+        private enTipoIntegrazione defaultTipoIntegrazione = enTipoIntegrazione.NonDefinito;
         private enTipoInstallazione defaultTipoInstallazione = enTipoInstallazione.NonDefinito;
         private string strFileSetupSSE = string.Empty;
         private string strFileSetupMSDE = string.Empty;
@@ -355,7 +355,7 @@ namespace SetupDatabase
             set { appPath = value; }
         }
 
-        public enTipoIntegrazione DefaulTipoIntegrazione { get { return defaulTipoIntegrazione; } set { defaulTipoIntegrazione = value; } }
+        public enTipoIntegrazione DefaultTipoIntegrazione { get { return defaultTipoIntegrazione; } set { defaultTipoIntegrazione = value; } }
         public enTipoInstallazione DefaultTipoInstallazione { get { return defaultTipoInstallazione; } set { defaultTipoInstallazione = value; } }
 
         public string PathTemp { get { return pathTemp; } set { pathTemp = value; } }
@@ -690,16 +690,16 @@ namespace SetupDatabase
                             if ((strInt.CompareTo("0") == 0)
                                  || (strInt.CompareTo("IntegratoE") == 0))
                             {
-                                DefaulTipoIntegrazione = enTipoIntegrazione.IntegratoConE;
+                                DefaultTipoIntegrazione = enTipoIntegrazione.IntegratoConE;
                             }
                             else if ((strInt.CompareTo("1") == 0)
                                       || (strInt.CompareTo("Standalone") == 0))
                             {
-                                DefaulTipoIntegrazione = enTipoIntegrazione.StandAlone;
+                                DefaultTipoIntegrazione = enTipoIntegrazione.StandAlone;
                             }
                             else
                             {
-                                DefaulTipoIntegrazione = enTipoIntegrazione.NonDefinito;
+                                DefaultTipoIntegrazione = enTipoIntegrazione.NonDefinito;
                             }
                         }
                         break;
@@ -1231,8 +1231,8 @@ namespace SetupDatabase
         public string PdmDBUserPassword { get; set; }
         public string PdmDBServer { get; set; }
         public string PdmDBName { get; set; }
-        public string WebSeviceServerName { get; set; }
-        public string WebSeviceCompanyName { get; set; }
+        public string WebServiceServerName { get; set; }
+        public string WebServiceCompanyName { get; set; }
         public string AziBackgroundCompanyName { get; set; }
         public string PowerMESDBUserName { get; set; }
         public string PowerMESDBUserPassword { get; set; }

@@ -568,7 +568,7 @@ namespace SetupDatabase
         {
             List<string> strRetValue = new List<string>();
             string strSubDir;
-            string strSubDirUpper = string.Empty;
+            string strDirectory = string.Empty;
             string directoryMax = string.Empty;
 
             string releaseToCompare = string.Empty;
@@ -588,25 +588,25 @@ namespace SetupDatabase
             for (int i = 0; i < strDirectories.Length; i++)
             {
                 strSubDir = Path.GetFileName(strDirectories[i]).Trim().ToUpper();
-                strSubDirUpper = strDirectories[i].Trim();
+                strDirectory = strDirectories[i].Trim();
 
                 if (strSubDir.CompareTo(strCurrentRelease) > 0)
                 {
                     if (bReturnOnlyMax)
                     {
-                        if (strSubDirUpper.CompareTo(directoryMax) > 0)
+                        if (strDirectory.CompareTo(directoryMax) > 0)
                         {
                             if (strRetValue.Count == 0)
-                                strRetValue.Add(strSubDirUpper);
+                                strRetValue.Add(strDirectory);
                             else
-                                strRetValue[0] = strSubDirUpper;
+                                strRetValue[0] = strDirectory;
 
-                            directoryMax = strSubDirUpper;
+                            directoryMax = strDirectory;
                         }
                     }
                     else
                     {
-                        strRetValue.Add(strSubDirUpper);
+                        strRetValue.Add(strDirectory);
                     }
                 }
             }
@@ -638,23 +638,23 @@ namespace SetupDatabase
                 strTipoDatabase.CompareTo(Program.TipoDatabase.eSigipOrtemsUsr) == 0)
             {
             	if ( ExistDatabase(conBase, Program.DefaultDatabaseOrtemsUsr) & ExistDatabase(conBase, Program.DefaultDatabaseOrtemsConf)  ) {
-                    string dbOrtmesUsr = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsUsr);
-                    string dbOrtmesConf = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsConf);
+                    string dbOrtemsUsr = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsUsr);
+                    string dbOrtemsConf = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsConf);
                     
-             		if (dbOrtmesUsr!= null && dbOrtmesUsr.StartsWith("73") || (dbOrtmesConf!= null && dbOrtmesConf.StartsWith("73"))){
+             		if (dbOrtemsUsr!= null && dbOrtemsUsr.StartsWith("73") || (dbOrtemsConf!= null && dbOrtemsConf.StartsWith("73"))){
                         if (MessageBox.Show ("E' richiesta la conversione dei database di Ortems alla versione 7.4.0. Verrà lanciata automaticamente la procedura di conversione. Continuare? Se si risponde OK è necessario disporre di una licenza valida per la versione 7.4.0. altrimenti Ortems NON sarà piu' utilizzabile.", Program.MESSAGE_CAPTION, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK) {
-              	            string pathInstzall = GetPathInstallazioneOrtems();
-              	            List<string> dbOrtmesConfEnv = null;
+              	            string pathInstall = GetPathInstallazioneOrtems();
+              	            List<string> dbOrtemsConfEnv = null;
               	            
-                           	if (pathInstzall != null){
+                           	if (pathInstall != null){
 								MessageBox.Show ("Procedere convertendo il database degli utenti alla versione 7.4.0.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                string pathupdb = Path.Combine(pathInstzall, "bin\\upddb.exe");
+                                string pathupdb = Path.Combine(pathInstall, "bin\\upddb.exe");
                                 Process.Start(new ProcessStartInfo {FileName = pathupdb, Arguments = null}).WaitForExit();
-                                dbOrtmesUsr = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsUsr);
-                                if (dbOrtmesUsr!= null && dbOrtmesUsr.StartsWith("73")){
+                                dbOrtemsUsr = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsUsr);
+                                if (dbOrtemsUsr!= null && dbOrtemsUsr.StartsWith("73")){
                                     MessageBox.Show ("Procedura di conversione database degli utenti alla versione 7.4.0. terminata senza conversione dei database. L'aggiornamento alla versione 7.4.0. non verrà effettuato.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);                               
                                 }else{
-									if (dbOrtmesUsr!= null && dbOrtmesUsr.StartsWith("74")){
+									if (dbOrtemsUsr!= null && dbOrtemsUsr.StartsWith("74")){
                                    		bReturn = true;
                                     }
                                 }
@@ -670,12 +670,12 @@ namespace SetupDatabase
                             if (bReturn){
                                 bReturn = CreateEnvironnementStandard( conBase,  options,  parent);
                             }
-                            dbOrtmesConfEnv = null;
+                            dbOrtemsConfEnv = null;
                             if (bReturn){
-                                dbOrtmesConfEnv = RetrieveOrtemsENVDatabase (conBase, options);
-                                if( dbOrtmesConfEnv != null && dbOrtmesConfEnv.Count > 0){
-                                    for(int i = 0; i < dbOrtmesConfEnv.Count; i++){
-                                        if (!CreateEnvironnementENV( conBase,  options, dbOrtmesConfEnv[i], parent)){
+                                dbOrtemsConfEnv = RetrieveOrtemsENVDatabase (conBase, options);
+                                if( dbOrtemsConfEnv != null && dbOrtemsConfEnv.Count > 0){
+                                    for(int i = 0; i < dbOrtemsConfEnv.Count; i++){
+                                        if (!CreateEnvironnementENV( conBase,  options, dbOrtemsConfEnv[i], parent)){
                                             bReturn = false;
                                         	break;
                                         }
@@ -687,9 +687,9 @@ namespace SetupDatabase
                                 bReturn = CreateEnvClassStandard( conBase,  options,  parent);
                             }
                             if (bReturn) {
-                                if (dbOrtmesConfEnv != null && dbOrtmesConfEnv.Count > 0){
-                                    for(int i = 0; i < dbOrtmesConfEnv.Count; i++){
-                                        if (!CreateEnvClassENV( conBase,  options, dbOrtmesConfEnv[i], parent)){
+                                if (dbOrtemsConfEnv != null && dbOrtemsConfEnv.Count > 0){
+                                    for(int i = 0; i < dbOrtemsConfEnv.Count; i++){
+                                        if (!CreateEnvClassENV( conBase,  options, dbOrtemsConfEnv[i], parent)){
                                             bReturn = false;
                                             break;
                                         }
@@ -698,13 +698,13 @@ namespace SetupDatabase
                             }
                             if (bReturn){
                                 MessageBox.Show ("Procedere convertendo manualmente gli ambienti ENV utilizzando utente ORTEMS.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                string pathupdb = Path.Combine(pathInstzall, "bin\\upddb.exe");
+                                string pathupdb = Path.Combine(pathInstall, "bin\\upddb.exe");
                                 Process.Start(new ProcessStartInfo {FileName = pathupdb, Arguments = null}).WaitForExit();
-                                if (dbOrtmesConfEnv != null && dbOrtmesConfEnv.Count > 0){
+                                if (dbOrtemsConfEnv != null && dbOrtemsConfEnv.Count > 0){
                                     bool bReturn2 = true;
-									for(int i = 0; i < dbOrtmesConfEnv.Count; i++){
-                                    	string dbOrtmesEnv = RetrieveOrtemsVersionFromDatabase(conBase, options, dbOrtmesConfEnv[i]);
-                                    	if (dbOrtmesEnv != null && dbOrtmesEnv.StartsWith("73")){
+									for(int i = 0; i < dbOrtemsConfEnv.Count; i++){
+                                    	string dbOrtemsEnv = RetrieveOrtemsVersionFromDatabase(conBase, options, dbOrtemsConfEnv[i]);
+                                    	if (dbOrtemsEnv != null && dbOrtemsEnv.StartsWith("73")){
                                         	bReturn2 = false;
                                         	MessageBox.Show ("Procedura di conversione databases ENV alla versione 7.4.0. terminata senza conversione dei database. L'aggiornamento alla versione 7.4.0. non verrà effettuato.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                             break;
@@ -718,17 +718,17 @@ namespace SetupDatabase
                             
                             if (bReturn){
                                 MessageBox.Show ("Procedere convertendo manualmente gli ambienti CONF (Interfaccia) dal VIC EDITOR utilizzando utente ORTEMS.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                string pathupdb = Path.Combine(pathInstzall, "bin\\confvisu.exe");
-                                Process.Start(new ProcessStartInfo {FileName = pathupdb, Arguments = null}).WaitForExit();
-                                string dbOrtmesConfConverted = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsConf);
-                                if (dbOrtmesConfConverted != null && dbOrtmesConfConverted.StartsWith("73")){
+                                string pathconfvisu = Path.Combine(pathInstall, "bin\\confvisu.exe");
+                                Process.Start(new ProcessStartInfo {FileName = pathconfvisu, Arguments = null}).WaitForExit();
+                                string dbOrtemsConfConverted = RetrieveOrtemsVersionFromDatabase(conBase, options, Program.DefaultDatabaseOrtemsConf);
+                                if (dbOrtemsConfConverted != null && dbOrtemsConfConverted.StartsWith("73")){
                                     bReturn = false;
                                     MessageBox.Show ("Procedura di conversione database CONF alla versione 7.4.0. terminata senza conversione dei database. L'aggiornamento alla versione 7.4.0. non verrà effettuato.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
                             }
                         }
             		}
-                    if( (dbOrtmesUsr!= null && dbOrtmesUsr.StartsWith("74")) || (dbOrtmesConf!= null && dbOrtmesConf.StartsWith("74"))){
+                    if( (dbOrtemsUsr!= null && dbOrtemsUsr.StartsWith("74")) || (dbOrtemsConf!= null && dbOrtemsConf.StartsWith("74"))){
                     	string strRelease = GetDatabaseVersion (strServer, Program.DefaultDatabaseOrtemsConf, Program.TipoDatabase.eSigipOrtemsConf, options);
                         if (strRelease != null && strRelease.IndexOf("7.4") < 0)
                             bReturn = true;
@@ -1112,7 +1112,7 @@ namespace SetupDatabase
 
         public static string VerifyOrtems(OleDbConnection connection, string strDatabase)
         {
-            string isOrtems = string.Empty;
+            string envDb = string.Empty;
 
             OleDbCommand cmd = new OleDbCommand();
             OleDbDataReader dr = null;
@@ -1132,7 +1132,7 @@ namespace SetupDatabase
                     strDatabaseENV = dr["EnvName"].ToString();
 
                     if (SqlUtil.ExistDatabase(connection, strDatabaseENV))
-                        isOrtems = strDatabaseENV;
+                        envDb = strDatabaseENV;
                 }
             }
             catch
@@ -1147,7 +1147,7 @@ namespace SetupDatabase
                 }
                 cmd.Dispose();
             }
-            return isOrtems;
+            return envDb;
         }
 
         public static OleDbConnection ChangeDatabase(OleDbConnection connection, string strDatabase)
@@ -1255,7 +1255,7 @@ namespace SetupDatabase
                                               string databaseManufactOrigin, 
                                               string companyEId, 
                                               string companyEDB, 
-                                              string companyManufactDescripton, 
+                                              string companyManufactDescription, 
                                               string databaseESAFramework, 
                                               string pathTemp, 
                                               bool chkOrtems, 
@@ -1282,7 +1282,7 @@ namespace SetupDatabase
                     if (update != null)
                         update(0.66);
                     
-                    if (UpdateDb(connection, databaseManufactNew, manufactIdNew, manufactIdOrigin, companyEId, companyEDB, companyManufactDescripton, databaseESAFramework, envDb, ref errMsg))
+                    if (UpdateDb(connection, databaseManufactNew, manufactIdNew, manufactIdOrigin, companyEId, companyEDB, companyManufactDescription, databaseESAFramework, envDb, ref errMsg))
                     {
                         if (update != null)
                             update(1);
@@ -1299,9 +1299,9 @@ namespace SetupDatabase
                                      string manufactIdOrigin, 
                                      string companyEId, 
                                      string companyEDB, 
-                                     string companyManufactDescripton, 
+                                     string companyManufactDescription, 
                                      string databaseESAFramework, 
-                                     string envDbOrtmes, 
+                                     string envDbOrtems, 
                                      ref string errMsg)
         {
             OleDbCommand cmd = new OleDbCommand();
@@ -1335,7 +1335,7 @@ namespace SetupDatabase
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
                 strQueryUpdate = "INSERT INTO " + QuoteName(databaseESAFramework) + ".dbo.FW_Companies   ( Code, Description, ActivationKey, DBName, ECompanyCodeLink ) ";
-                strQueryUpdate = strQueryUpdate + " SELECT " + SqlUtil.SQLFmt(manufactIdNew) + " , " + SqlUtil.SQLFmt(companyManufactDescripton) + ", NULL, " + SqlUtil.SQLFmt(databaseManufactNew) + ", " + SqlUtil.SQLFmt(companyEId);
+                strQueryUpdate = strQueryUpdate + " SELECT " + SqlUtil.SQLFmt(manufactIdNew) + " , " + SqlUtil.SQLFmt(companyManufactDescription) + ", NULL, " + SqlUtil.SQLFmt(databaseManufactNew) + ", " + SqlUtil.SQLFmt(companyEId);
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQueryUpdate;
@@ -1405,8 +1405,8 @@ namespace SetupDatabase
                 cmd.CommandText = strQueryUpdate;
                 cmd.ExecuteNonQuery();
 
-                if (!string.IsNullOrEmpty (envDbOrtmes)){
-	                strQueryUpdate = "UPDATE " + QuoteName(databaseManufactNew) + ".dbo.eSigipOrtems  SET EnvName = " + SqlUtil.SQLFmt("ENV" + manufactIdNew) + " where EnvName  = " + SqlUtil.SQLFmt(envDbOrtmes);
+                if (!string.IsNullOrEmpty (envDbOrtems)){
+	                strQueryUpdate = "UPDATE " + QuoteName(databaseManufactNew) + ".dbo.eSigipOrtems  SET EnvName = " + SqlUtil.SQLFmt("ENV" + manufactIdNew) + " where EnvName  = " + SqlUtil.SQLFmt(envDbOrtems);
     	            cmd.Connection = connection;
         	        cmd.CommandTimeout = 0;
             	    cmd.CommandText = strQueryUpdate;
@@ -1428,7 +1428,7 @@ namespace SetupDatabase
                     cmd.ExecuteNonQuery();
                 }
 
-                if (!string.IsNullOrEmpty (envDbOrtmes) && SqlUtil.ExistDatabase(connection, "ENV" + databaseManufactNew))
+                if (!string.IsNullOrEmpty (envDbOrtems) && SqlUtil.ExistDatabase(connection, "ENV" + databaseManufactNew))
                 {
                     string strQueryDrop = "drop database " + QuoteName("ENV" + databaseManufactNew);
 

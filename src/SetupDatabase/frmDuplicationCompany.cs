@@ -17,7 +17,7 @@ namespace SetupDatabase
         private string databaseESAFramework = String.Empty;
         private string databaseESYS = String.Empty;
         private string companyESelected = String.Empty;
-        private bool chkOrtmens;
+        private bool chkOrtems;
         #endregion
 
         #region Costructors
@@ -38,7 +38,7 @@ namespace SetupDatabase
             this.connection = con;
             this.databaseESAFramework = strDatabaseESAFramework;
             this.databaseESYS = strDatabaseESYS;
-            this.chkOrtmens = chkOrt;
+            this.chkOrtems = chkOrt;
             GetManufactECompanies();
             GetECompanies();
             //Path temp for backup
@@ -59,7 +59,7 @@ namespace SetupDatabase
             string companyEDb = string.Empty;
 
             //Selezione codice azienda E/Manufacturing
-            string companyManufactId = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyDBManufactId;
+            string companyDBManufactOriginId = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyDBManufactId;
             
             //Inserimento nuova azienda E/Manufacturing
             string companyDBManufactId = this.txtDataBase.Text;
@@ -67,7 +67,7 @@ namespace SetupDatabase
             string companyDescription = this.txtCompanyDescription.Text;
 
             //Selezione  azienda Di E/
-            string companyManufactEId = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyManufactId;
+            string companyManufactOriginId = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyManufactId;
             if (this.cmbCompanyE.SelectedItem != null && this.cmbCompanyE.SelectedItem.ToString() != "")
             {
                 companyEId = ((frmDuplicationCompany.ComboItemCompanyE)this.cmbCompanyE.SelectedItem).companyEId;
@@ -103,7 +103,7 @@ namespace SetupDatabase
             }
 
             //Esecuzione duplicazione
-            if (!SqlUtil.ExecuteDuplication(connection, companyId, companyManufactEId, companyDBManufactId, companyManufactId, companyEId, companyEDb, companyDescription, databaseESAFramework,this.txtPathTemp.Text,chkOrtmens, ref message, UpdateProgressBar))
+            if (!SqlUtil.ExecuteDuplication(connection, companyId, companyManufactOriginId, companyDBManufactId, companyDBManufactOriginId, companyEId, companyEDb, companyDescription, databaseESAFramework,this.txtPathTemp.Text,chkOrtems, ref message, UpdateProgressBar))
             {
                 MessageBox.Show("Errore in fase di duplica azienda " + message, Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 lblStateDup.Visible = false;
@@ -190,7 +190,7 @@ namespace SetupDatabase
                         {
                             ComboItemCompany item = new ComboItemCompany(string.Format("{0} - {1}", companyId, companyDescription));
                             item.companyManufactId = companyId;
-                            item.companyManufactDescripton = companyDescription;
+                            item.companyManufactDescription = companyDescription;
                             item.companyDBManufactId = companyDB;
                             item.companyE = companyE;
                             this.cmbOriginCompanyManufact.Items.Add(item);
@@ -262,7 +262,7 @@ namespace SetupDatabase
                             { 
                                 ComboItemCompanyE item = new ComboItemCompanyE(string.Format("{0} - {1}", reader["cod_azienda"], entCompanyDescription));
                                 item.companyEId = reader["cod_azienda"].ToString();
-                                item.companyEDescripton = entCompanyDescription;
+                                item.companyEDescription = entCompanyDescription;
                                 item.companyEDb = entCompanyDB;
                                 this.cmbCompanyE.Items.Add(item);
                             }
@@ -445,7 +445,7 @@ namespace SetupDatabase
 
             //Azienda E-Manufacturing
             public string companyManufactId = String.Empty;
-            public string companyManufactDescripton = String.Empty;
+            public string companyManufactDescription = String.Empty;
             public string companyDBManufactId = String.Empty;
             public string companyE = String.Empty;
             public ComboItemCompany(string Text)
@@ -473,7 +473,7 @@ namespace SetupDatabase
 
             //Azienda E
             public string companyEId = String.Empty;
-            public string companyEDescripton = String.Empty;
+            public string companyEDescription = String.Empty;
             public string companyEDb = String.Empty;
             public ComboItemCompanyE(string Text)
             {
@@ -521,7 +521,7 @@ namespace SetupDatabase
         private System.Windows.Forms.Label lblStateDup;
         private System.Windows.Forms.TextBox txtPerc;
         private System.Windows.Forms.Label lblAvancedPerc;
-        private System.Windows.Forms.Button btOk;
+        private System.Windows.Forms.Button btnBrowsePathTemp;
         private System.Windows.Forms.TextBox txtPathTemp;
         private System.Windows.Forms.Label lblPathTemp;
 
@@ -563,7 +563,7 @@ namespace SetupDatabase
             this.btnDuplicate = new System.Windows.Forms.Button();
             this.lblPathTemp = new System.Windows.Forms.Label();
             this.txtPathTemp = new System.Windows.Forms.TextBox();
-            this.btOk = new System.Windows.Forms.Button();
+            this.btnBrowsePathTemp = new System.Windows.Forms.Button();
             this.groupBox2.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.groupBox1.SuspendLayout();
@@ -616,7 +616,7 @@ namespace SetupDatabase
             // 
             // groupBox1
             // 
-            this.groupBox1.Controls.Add(this.btOk);
+            this.groupBox1.Controls.Add(this.btnBrowsePathTemp);
             this.groupBox1.Controls.Add(this.txtPathTemp);
             this.groupBox1.Controls.Add(this.lblPathTemp);
             this.groupBox1.Controls.Add(this.txtPerc);
@@ -829,16 +829,16 @@ namespace SetupDatabase
             this.txtPathTemp.TabIndex = 7;
             this.txtPathTemp.Validating += new System.ComponentModel.CancelEventHandler(this.txtPathTemp_Validating);
             // 
-            // btOk
+            // btnBrowsePathTemp
             // 
-            this.btOk.Location = new System.Drawing.Point(635, 131);
-            this.btOk.Margin = new System.Windows.Forms.Padding(2);
-            this.btOk.Name = "btOk";
-            this.btOk.Size = new System.Drawing.Size(30, 19);
-            this.btOk.TabIndex = 23;
-            this.btOk.Text = "...";
-            this.btOk.UseVisualStyleBackColor = true;
-            this.btOk.Click += new System.EventHandler(this.btOk_Click);
+            this.btnBrowsePathTemp.Location = new System.Drawing.Point(635, 131);
+            this.btnBrowsePathTemp.Margin = new System.Windows.Forms.Padding(2);
+            this.btnBrowsePathTemp.Name = "btnBrowsePathTemp";
+            this.btnBrowsePathTemp.Size = new System.Drawing.Size(30, 19);
+            this.btnBrowsePathTemp.TabIndex = 23;
+            this.btnBrowsePathTemp.Text = "...";
+            this.btnBrowsePathTemp.UseVisualStyleBackColor = true;
+            this.btnBrowsePathTemp.Click += new System.EventHandler(this.btOk_Click);
             // 
             // frmDuplicationCompany
             // 

@@ -134,16 +134,16 @@ namespace SetupDatabase
                                 // su servizi windows abilito il servizio di SQL Eespress
                                 try
                                 {
-                                    System.Diagnostics.Process RegisterMSDEProtocol = new System.Diagnostics.Process();
-                                    RegisterMSDEProtocol.StartInfo.FileName = "net";
-                                    RegisterMSDEProtocol.StartInfo.Arguments = "start MSSQL$EFISCALI";
-                                    RegisterMSDEProtocol.StartInfo.ErrorDialog = false;
-                                    if (RegisterMSDEProtocol.Start())
+                                    System.Diagnostics.Process StartSQLExpressService = new System.Diagnostics.Process();
+                                    StartSQLExpressService.StartInfo.FileName = "net";
+                                    StartSQLExpressService.StartInfo.Arguments = "start MSSQL$EFISCALI";
+                                    StartSQLExpressService.StartInfo.ErrorDialog = false;
+                                    if (StartSQLExpressService.Start())
                                     {
-                                        RegisterMSDEProtocol.WaitForExit();
+                                        StartSQLExpressService.WaitForExit();
                                     }
-                                    RegisterMSDEProtocol.Close();
-                                    RegisterMSDEProtocol.Dispose();
+                                    StartSQLExpressService.Close();
+                                    StartSQLExpressService.Dispose();
                                 }
                                 catch { }
                             }
@@ -398,12 +398,12 @@ namespace SetupDatabase
             }
         }
 
-        private void UpdateMainProgessBar(double value)
+        private void UpdateMainProgressBar(double value)
         {
             if (InvokeRequired)
             {
                 // Execute Use Invoke or BeginInvoke
-                BeginInvoke(new Action(() => { UpdateMainProgessBar(value); }));
+                BeginInvoke(new Action(() => { UpdateMainProgressBar(value); }));
 
                 return;
             }
@@ -423,12 +423,12 @@ namespace SetupDatabase
 
         }
 
-        private void UpdateProgessBar(double value)
+        private void UpdateProgressBar(double value)
         {
             if (InvokeRequired)
             {
                 // Execute Use Invoke or BeginInvoke
-                BeginInvoke(new Action(() => { UpdateProgessBar(value); }));
+                BeginInvoke(new Action(() => { UpdateProgressBar(value); }));
 
                 return;
             }
@@ -563,7 +563,7 @@ namespace SetupDatabase
             var dSingleStepPerc = (double)1.0;
             if (nTipoDB > 0) dSingleStepPerc = (double)(1.0 / nTipoDB);
 
-            UpdateMainProgessBar(0.0);
+            UpdateMainProgressBar(0.0);
             var applicationDbIndex = 1;
             foreach (DataGridViewRow row in dgvApplication.Rows)
             {
@@ -626,7 +626,7 @@ namespace SetupDatabase
 
                 if (IsChecked("colCheck", row))
                 {
-                    UpdateMainProgessBar(applicationDbIndex * dSingleStepPerc);
+                    UpdateMainProgressBar(applicationDbIndex * dSingleStepPerc);
                     applicationDbIndex++;
                 }
             }
@@ -664,7 +664,7 @@ namespace SetupDatabase
                 }
                 if (nTipoDB == 0)
                 {
-                    UpdateMainProgessBar(applicationDbIndex * dSingleStepPerc);
+                    UpdateMainProgressBar(applicationDbIndex * dSingleStepPerc);
                     applicationDbIndex++;
                 }
 

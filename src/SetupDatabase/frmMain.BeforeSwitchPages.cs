@@ -160,10 +160,10 @@ namespace SetupDatabase
             strCurrentERPName = "Stand-alone";
 
             // --> Tipo di installazione E/Manufacturing
-            bntUteUnico.Visible = false;
+            btnUteUnico.Visible = false;
             if (rbTipoInstESIGIP.Checked)
             {
-                bntUteUnico.Visible = true;
+                btnUteUnico.Visible = true;
                 if (!rbExploit.Checked && !rbMetropolis.Checked && !rbStandAlone.Checked && !rbIntegratoConE.Checked)
                 {
                     MessageBox.Show("Selezionare una opzione di integrazione.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -237,7 +237,7 @@ namespace SetupDatabase
             else if (rbTipoInstEFISCALI.Checked)
             {
                 // --> Tipo di installazione eFiscali
-                bntUteUnico.Visible = false;
+                btnUteUnico.Visible = false;
                 if (rbIntegratoConEEFiscali.Checked)
                 {
                     tipoIntegrazione = SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE;
@@ -392,7 +392,7 @@ namespace SetupDatabase
             // --> Tipo di installazione eFiscali
             if (rbTipoInstEFISCALI.Checked)
             {
-                bntUteUnico.Visible = false;
+                btnUteUnico.Visible = false;
                 if (wizardSetup.Pages.Contains(pageTipoIntegrazioneESigip))
                 {
                     wizardSetup.Pages.Remove(pageTipoIntegrazioneESigip);
@@ -409,7 +409,7 @@ namespace SetupDatabase
             // --> Tipo di installazione E/Manufacturing
             if (rbTipoInstESIGIP.Checked)
             {
-                bntUteUnico.Visible = true;
+                btnUteUnico.Visible = true;
                 if (wizardSetup.Pages.Contains(pageTipoIntegrazioneEFiscali))
                 {
                     wizardSetup.Pages.Remove(pageTipoIntegrazioneEFiscali);

@@ -218,7 +218,7 @@ namespace SetupDatabase
 		#endregion
 		
 		#region Utente Unico
-		private void bntUteUnico_Click(object sender, EventArgs e)
+		private void btnUteUnico_Click(object sender, EventArgs e)
 		{
 			OleDbConnection connection = new OleDbConnection();
 			string messageError = string.Empty;
@@ -364,8 +364,8 @@ namespace SetupDatabase
 			bool esisteDB = SqlUtil.ExistDatabase(conn, this.cmbESAFramework.Text);
 			if (esisteDB)
 			{
-				frmDuplicationCompany frmDupOpt = new frmDuplicationCompany(conn, this.cmbESAFramework.Text, this.currentDBSistema, this.Options.PathESigip, this.checkOrtems.Checked);
-				frmDupOpt.ShowDialog();
+				frmDuplicationCompany frmDupCompany = new frmDuplicationCompany(conn, this.cmbESAFramework.Text, this.currentDBSistema, this.Options.PathESigip, this.checkOrtems.Checked);
+				frmDupCompany.ShowDialog();
 				//aggiorno la lista DatabaseApplicativi in configurazione
 				PopolaDatabaseApplicativiFromCompanies(conn, this.cmbESAFramework.Text, this.currentDBSistema, ref strMessErr);
 			}

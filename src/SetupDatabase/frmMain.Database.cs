@@ -93,7 +93,7 @@ namespace SetupDatabase
 				return;
 			try
 			{
-				UpdateProgessBar(0.01);
+				UpdateProgressBar(0.01);
 				if (!SqlUtil.ExistDatabase(con, strDatabase) && !SqlUtil.CreaDatabase(con, strDatabase, strTipoDatabase, ref strErr))
 				{
 					WriteErrorLog("DATABASE: " + strDatabase + " CREAZIONE DATABASE:", strErr);
@@ -117,11 +117,11 @@ namespace SetupDatabase
 							bErroreSQL = true;
 							return;
 						}
-						UpdateProgessBar((i + (j + 1.0) / strFiles.Length) / strDirectories.Length);
+						UpdateProgressBar((i + (j + 1.0) / strFiles.Length) / strDirectories.Length);
 					}
 				}
 				SqlUtil.CreateUserLogin(con, strDatabase, strTipoDatabase, Options);
-				UpdateProgessBar(1.0);
+				UpdateProgressBar(1.0);
 			}
 			catch (Exception ex)
 			{

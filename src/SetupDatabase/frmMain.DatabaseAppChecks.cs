@@ -540,29 +540,29 @@ namespace SetupDatabase
 
                 if (!rbIntegratoConE.Checked && !rbStandAlone.Checked && !rbMetropolis.Checked && !rbExploit.Checked)
                 {
-                    if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.NonDefinito)
+                    if (Options.DefaultTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.NonDefinito)
                     {
                         if (this.Options.RegDBServer.Length > 0)
                             this.rbIntegratoConE.Checked = true;
                         else
                             this.rbStandAlone.Checked = true;
                     }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE)
+                    else if (Options.DefaultTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE)
                     {
                         rbIntegratoConE.Checked = true;
                         wizardSetup.Next();
                     }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.StandAlone)
+                    else if (Options.DefaultTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.StandAlone)
                     {
                         rbStandAlone.Checked = true;
                         wizardSetup.Next();
                     }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.Metropolis)
+                    else if (Options.DefaultTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.Metropolis)
                     {
                         rbMetropolis.Checked = true;
                         wizardSetup.Next();
                     }
-                    else if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.Exploit)
+                    else if (Options.DefaultTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.Exploit)
                     {
                         rbExploit.Checked = true;
                         wizardSetup.Next();
@@ -571,12 +571,12 @@ namespace SetupDatabase
             }
             else if (rbTipoInstEFISCALI.Checked)
             {
-                if (Options.DefaulTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.NonDefinito)
+                if (Options.DefaultTipoIntegrazione == SetupDatabaseOptions.enTipoIntegrazione.NonDefinito)
                 {
                     if (this.Options.RegDBServer.Length > 0)
                     {
                         rbIntegratoConEEFiscali.Checked = true;
-                        Options.DefaulTipoIntegrazione = SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE;
+                        Options.DefaultTipoIntegrazione = SetupDatabaseOptions.enTipoIntegrazione.IntegratoConE;
                     }
                     else
                         this.rbStandAloneEFiscali.Checked = true;

@@ -57,7 +57,7 @@ namespace SetupDatabase
 			this.label4 = new System.Windows.Forms.Label();
 			this.label6 = new System.Windows.Forms.Label();
 			this.gbLinkE = new System.Windows.Forms.GroupBox();
-			this.bntUteUnico = new System.Windows.Forms.Button();
+			this.btnUteUnico = new System.Windows.Forms.Button();
 			this.cmbLicenziatarioE = new System.Windows.Forms.ComboBox();
 			this.label10 = new System.Windows.Forms.Label();
 			this.txtDatabaseESESSIONI = new System.Windows.Forms.TextBox();
@@ -614,7 +614,7 @@ namespace SetupDatabase
 			// 
 			// gbLinkE
 			// 
-			this.gbLinkE.Controls.Add(this.bntUteUnico);
+			this.gbLinkE.Controls.Add(this.btnUteUnico);
 			this.gbLinkE.Controls.Add(this.cmbLicenziatarioE);
 			this.gbLinkE.Controls.Add(this.label10);
 			this.gbLinkE.Controls.Add(this.txtDatabaseESESSIONI);
@@ -629,15 +629,15 @@ namespace SetupDatabase
 			this.gbLinkE.TabStop = false;
 			this.gbLinkE.Text = "Collegamento ad E/";
 			// 
-			// bntUteUnico
+			// btnUteUnico
 			// 
-			this.bntUteUnico.Location = new System.Drawing.Point(489, 7);
-			this.bntUteUnico.Name = "bntUteUnico";
-			this.bntUteUnico.Size = new System.Drawing.Size(142, 23);
-			this.bntUteUnico.TabIndex = 21;
-			this.bntUteUnico.Text = "Abilita utente unico su E/";
-			this.bntUteUnico.UseVisualStyleBackColor = true;
-			this.bntUteUnico.Click += new System.EventHandler(this.bntUteUnico_Click);
+			this.btnUteUnico.Location = new System.Drawing.Point(489, 7);
+			this.btnUteUnico.Name = "btnUteUnico";
+			this.btnUteUnico.Size = new System.Drawing.Size(142, 23);
+			this.btnUteUnico.TabIndex = 21;
+			this.btnUteUnico.Text = "Abilita utente unico su E/";
+			this.btnUteUnico.UseVisualStyleBackColor = true;
+			this.btnUteUnico.Click += new System.EventHandler(this.btnUteUnico_Click);
 			// 
 			// cmbLicenziatarioE
 			// 
@@ -1250,7 +1250,7 @@ namespace SetupDatabase
 			this.Name = "frmMain";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "Setup database";
-			this.Load += new System.EventHandler(this.Form1_Load);
+			this.Load += new System.EventHandler(this.frmMain_Load);
 			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmMain_KeyDown);
 			this.wizardSetup.ResumeLayout(false);
 			this.wizardSetup.PerformLayout();

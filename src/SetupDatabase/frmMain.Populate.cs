@@ -482,11 +482,11 @@ namespace SetupDatabase
 									currentRow.Cells["colOrtemsEnv"].Value = ManageOrtemsDefaultDatabase(OrtemsDBType.ENV, Program.DefaultDatabaseOrtemsEnv);
 								}
 
-								if (string.IsNullOrEmpty(webService.WebSeviceServerName) == false)
+								if (string.IsNullOrEmpty(webService.WebServiceServerName) == false)
 								{
-									var value = string.IsNullOrEmpty(webService.WebSeviceCompanyName) == false && strCodCompany == webService.WebSeviceCompanyName;
+									var value = string.IsNullOrEmpty(webService.WebServiceCompanyName) == false && strCodCompany == webService.WebServiceCompanyName;
 									currentRow.Cells["colWebService"].Value = value;
-									this.txtWebServiceServerName.Text = webService.WebSeviceServerName;
+									this.txtWebServiceServerName.Text = webService.WebServiceServerName;
 								}
 								
 
@@ -589,7 +589,7 @@ namespace SetupDatabase
 				try
 				{
 					var cnfDoc = new ConfigDocument(strAppConfigFile);
-					servicesInfo.WebSeviceServerName = cnfDoc.Get("BackgroundSettings.Server");
+					servicesInfo.WebServiceServerName = cnfDoc.Get("BackgroundSettings.Server");
 					servicesInfo.PdmDBServer = cnfDoc.Get("Pdm.DBServer");
 					servicesInfo.PdmDBName = cnfDoc.Get("Pdm.DBName");
 					servicesInfo.PdmDBUserName = cnfDoc.Get("Pdm.DBUserName");
@@ -604,7 +604,7 @@ namespace SetupDatabase
 					servicesInfo.AziBackgroundCompanyName = cnfService.Get("BackgroundSettings.LoginAzienda");
 
 					var webServiceConfigDoc = new ConfigDocument(strWebConfigFile);
-					servicesInfo.WebSeviceCompanyName = webServiceConfigDoc.Get("WebSettings.LoginAziendaDefault");
+					servicesInfo.WebServiceCompanyName = webServiceConfigDoc.Get("WebSettings.LoginAziendaDefault");
 				}
 				catch
 				{

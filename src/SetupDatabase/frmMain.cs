@@ -195,7 +195,7 @@ namespace SetupDatabase {
 		private System.Windows.Forms.TextBox txtUserNameEWorks;
 		private System.Windows.Forms.TextBox txtDatabaseEWorks;
 		private System.Windows.Forms.TextBox txtServerEWorks;
-		private System.Windows.Forms.Button bntUteUnico;
+		private System.Windows.Forms.Button btnUteUnico;
 		private System.Windows.Forms.Button btnCompanyCopy;
 		private System.Windows.Forms.DataGridViewCheckBoxColumn colCheck;
 		private System.Windows.Forms.DataGridViewComboBoxColumn colTipoDB;
@@ -251,7 +251,7 @@ namespace SetupDatabase {
 
             OrtemsClientInstallation();
 
-            bntUteUnico.Visible = false;
+            btnUteUnico.Visible = false;
 		}
 
 		private void inizializzaCampiConnessioneDb() {
@@ -388,7 +388,7 @@ namespace SetupDatabase {
 			}
 			catch {}
 		}
-		private void Form1_Load(object sender, System.EventArgs e) {
+		private void frmMain_Load(object sender, System.EventArgs e) {
 			wizardSetup.Refresh();
 			Refresh();
 		}
@@ -487,7 +487,7 @@ namespace SetupDatabase {
 			return value == null ? null : value.Replace("]", "]]").Replace("'", "''");
 		}
 
-		private bool DeleteDatabaseApplicativi(DataGridViewRow srows) {
+		private bool DeleteDatabaseApplicativi(DataGridViewRow srow) {
 			bool ret = false;
 			if (MessageBox.Show("Sei sicuro di voler eliminare questa azienda? Verranno eliminati i database dalla base dati.", Program.MESSAGE_CAPTION, MessageBoxButtons.YesNo) == DialogResult.Yes) {
 				string strError=null;
@@ -528,9 +528,9 @@ namespace SetupDatabase {
 					/* */ 
 					";
 					strSQLDelete = strSQLDelete.Replace("{DB_ESAFRAMEWORK}", strCurrentDatabaseESAFramework).Replace("\t","").Replace(Environment.NewLine,string.Empty).Replace("\r",string.Empty);							
-					string strCodAzienda = (string)srows.Cells["colCodAzienda"].Value;
-					string strDatabaseAzienda = (string)srows.Cells["colDBAzienda"].Value;
-					string strOrtemsEnv = (string)srows.Cells["colOrtemsEnv"].Value;
+					string strCodAzienda = (string)srow.Cells["colCodAzienda"].Value;
+					string strDatabaseAzienda = (string)srow.Cells["colDBAzienda"].Value;
+					string strOrtemsEnv = (string)srow.Cells["colOrtemsEnv"].Value;
 					strSQLDelete = strSQLDelete.Replace("{COD_COMPANY}", SqlLiteral(strCodAzienda)).Replace("\t",string.Empty).Replace(Environment.NewLine,string.Empty).Replace("\r", string.Empty);
 					strSQLDelete = strSQLDelete.Replace("{DB_COMPANY}", SqlLiteral(strDatabaseAzienda)).Replace("{DB_COMPANY_ID}", SqlDynamicIdentifier(strDatabaseAzienda)).Replace("\t",string.Empty).Replace(Environment.NewLine,string.Empty).Replace("\r", string.Empty);
 					strSQLDelete = strSQLDelete.Replace("{DB_ENV}", SqlLiteral(strOrtemsEnv)).Replace("{DB_ENV_ID}", SqlDynamicIdentifier(strOrtemsEnv)).Replace("\t",string.Empty).Replace(Environment.NewLine,string.Empty).Replace("\r", string.Empty);
