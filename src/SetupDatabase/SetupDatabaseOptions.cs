@@ -205,8 +205,7 @@ namespace SetupDatabase
 
                     while (value.EndsWith("\\"))
                     {
-                        var lungh = value.Length;
-                        value = value.Remove(lungh - 1);
+                        value = value.Remove(value.Length - 1);
                     }
                 }
                 else

@@ -1152,13 +1152,11 @@ namespace SetupDatabase
 
         public static OleDbConnection ChangeDatabase(OleDbConnection connection, string strDatabase)
         {
-            OleDbConnection connectionRef = null;
             try
             {
                 if (connection != null)
                 {
-                    connectionRef = connection;
-                    connectionRef.ChangeDatabase(strDatabase);
+                    connection.ChangeDatabase(strDatabase);
                 }
                 else
                     throw new Exception("ChangeDatabase(). La connessione passata in argomento non è valida. connection = null");
@@ -1167,7 +1165,7 @@ namespace SetupDatabase
             {
                 throw new Exception("ChangeDatabase(). Si sono verificati degli errori nel cambio database " + strDatabase + " alla connessione (il database esiste?). " + Environment.NewLine + e.Message);
             }
-            return connectionRef;
+            return connection;
         }
 
         public static void SetOrtemsDatabasesName(string server, string user, string password, bool bWinAut, string strDatabase, string strCurrentDatabaseOrtemsUsr, string strCurrentDatabaseOrtemsEnv, string strCurrentDatabaseOrtemsConf)

@@ -141,8 +141,7 @@ namespace SetupDatabase
             prgBar.Visible = true;
             prgBar.Maximum = 100;
             prgBar.Value = (int)(100.0 * value);
-            int tmp = (int)(100.0 * value);
-            txtPerc.Text = tmp.ToString();
+            txtPerc.Text = ((int)(100.0 * value)).ToString();
         }
 
         private void GetManufactECompanies()

@@ -120,8 +120,6 @@ namespace SetupDatabase
                                         try
                                         {
                                             // inserisco un'info nella chiave HLM/SW/Microsoft/Windows/CurrentVersion/Run
-                                            string strAppFolder = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-
                                             string strSecondPart = " -Action 1 -Silent 1 -Server " + System.Environment.MachineName + @" -Service MSSQL$EFISCALI";
                                             Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run", @"StartMSDEEFISCALI", strInstallationFolder + Program.SPACE + strSecondPart);
                                         }
@@ -497,12 +495,11 @@ namespace SetupDatabase
 
             if (comboItemLicenziatario != null)
             {
-                frmMain.ComboItemLicenziatario l = comboItemLicenziatario as frmMain.ComboItemLicenziatario;
-                this.strCurrentCodLicenziatario = l.CodLicenziatario;
-                this.strCurrentDesLicenziatario = l.RagSociale;
-                this.strCurrentServer = l.Server;
-                this.strCurrentDatabaseESESSIONI = l.DBSessioni;
-                this.strCurrentDatabaseESYS = l.DBSistema;
+                this.strCurrentCodLicenziatario = comboItemLicenziatario.CodLicenziatario;
+                this.strCurrentDesLicenziatario = comboItemLicenziatario.RagSociale;
+                this.strCurrentServer = comboItemLicenziatario.Server;
+                this.strCurrentDatabaseESESSIONI = comboItemLicenziatario.DBSessioni;
+                this.strCurrentDatabaseESYS = comboItemLicenziatario.DBSistema;
             }
             if (this.rbTipoInstEFISCALI.Checked)
             {
@@ -560,8 +557,8 @@ namespace SetupDatabase
                     nTipoDB++;
                 }
             }
-            var dSingleStepPerc = (double)1.0;
-            if (nTipoDB > 0) dSingleStepPerc = (double)(1.0 / nTipoDB);
+            var dSingleStepPerc = 1.0;
+            if (nTipoDB > 0) dSingleStepPerc = 1.0 / nTipoDB;
 
             UpdateMainProgressBar(0.0);
             var applicationDbIndex = 1;
@@ -711,7 +708,7 @@ namespace SetupDatabase
             }
             if (string.IsNullOrEmpty(StrWebServiceServer))
             {
-                StrWebServiceServer = "localhost";
+                StrWebServiceServer = Program.DEFAULT_WEBSERVICE_SERVER;
             }
         }
 

@@ -299,7 +299,7 @@ namespace SetupDatabase
 							else
 								strDBVersion = string.Empty;
 
-							dgvApplication.Rows[iPos].Cells["colCheck"].Value = (strDBVersion != string.Empty); ;
+							dgvApplication.Rows[iPos].Cells["colCheck"].Value = (strDBVersion != string.Empty);
 							dgvApplication.Rows[iPos].Cells["colCodAppl"].Value = strCodAppl;
 							dgvApplication.Rows[iPos].Cells["colDescrAppl"].Value = strDescrAppl;
 							dgvApplication.Rows[iPos].Cells["colDatabaseAppl"].Value = strDBName;
@@ -450,7 +450,7 @@ namespace SetupDatabase
 							currentRow.Cells["colCodAzienda"].Value = strCodCompany;
 							currentRow.Cells["colDescAzienda"].Value = strDescCompany;
 							currentRow.Cells["colDBAzienda"].Value = strDbCompany;
-							currentRow.Cells["colCheck"].Value = ManageVersionToUpgrade(currentVersion, databaseType); ;
+							currentRow.Cells["colCheck"].Value = ManageVersionToUpgrade(currentVersion, databaseType);
 							currentRow.Cells["colCodAppl"].Value = strCodAppl;
 							currentRow.Cells["colDescrAppl"].Value = strDescrAppl;
 							currentRow.Cells["colDatabaseAppl"].Value = strDBName;
