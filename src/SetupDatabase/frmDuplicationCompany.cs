@@ -430,7 +430,7 @@ namespace SetupDatabase
         }
         #endregion
 
-        private void btOk_Click(object sender, EventArgs e)
+        private void btnBrowsePathTemp_Click(object sender, EventArgs e)
         {
             frmTreeView frm = new frmTreeView(this.connection);
             frm.ShowDialog();
@@ -837,7 +837,7 @@ namespace SetupDatabase
             this.btnBrowsePathTemp.TabIndex = 23;
             this.btnBrowsePathTemp.Text = "...";
             this.btnBrowsePathTemp.UseVisualStyleBackColor = true;
-            this.btnBrowsePathTemp.Click += new System.EventHandler(this.btOk_Click);
+            this.btnBrowsePathTemp.Click += new System.EventHandler(this.btnBrowsePathTemp_Click);
             // 
             // frmDuplicationCompany
             // 
