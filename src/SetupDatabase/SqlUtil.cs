@@ -1210,29 +1210,29 @@ namespace SetupDatabase
                 cmd.Dispose();
             }
 
-            OleDbCommand cmdupdo = null;
+            OleDbCommand cmdUpdateInsert = null;
             try
             {
-                cmdupdo = new OleDbCommand();
-                cmdupdo.Connection = conBase;
-                cmdupdo.CommandTimeout = 0;
+                cmdUpdateInsert = new OleDbCommand();
+                cmdUpdateInsert.Connection = conBase;
+                cmdUpdateInsert.CommandTimeout = 0;
 
                 if (rowsExist)
                 {
-                    cmdupdo.CommandText = "update eSigipOrtems set DBUsrName = ?, " +
+                    cmdUpdateInsert.CommandText = "update eSigipOrtems set DBUsrName = ?, " +
                                           "EnvName = ?, ConfName = ?";
                 }
                 else
                 {
-                    cmdupdo.CommandText = "insert into eSigipOrtems (DBUsrName, EnvName, ConfName) " + 
+                    cmdUpdateInsert.CommandText = "insert into eSigipOrtems (DBUsrName, EnvName, ConfName) " + 
                                           "VALUES (?, ?, ?)";
                 }
 
-                cmdupdo.Parameters.AddWithValue("@DBUsrName", strCurrentDatabaseOrtemsUsr ?? string.Empty);
-                cmdupdo.Parameters.AddWithValue("@EnvName", strCurrentDatabaseOrtemsEnv ?? string.Empty);
-                cmdupdo.Parameters.AddWithValue("@ConfName", strCurrentDatabaseOrtemsConf ?? string.Empty);
+                cmdUpdateInsert.Parameters.AddWithValue("@DBUsrName", strCurrentDatabaseOrtemsUsr ?? string.Empty);
+                cmdUpdateInsert.Parameters.AddWithValue("@EnvName", strCurrentDatabaseOrtemsEnv ?? string.Empty);
+                cmdUpdateInsert.Parameters.AddWithValue("@ConfName", strCurrentDatabaseOrtemsConf ?? string.Empty);
 
-                cmdupdo.ExecuteNonQuery();
+                cmdUpdateInsert.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -1240,8 +1240,8 @@ namespace SetupDatabase
             }
             finally
             {
-                if(cmdupdo!=null)
-                    cmdupdo.Dispose();
+                if(cmdUpdateInsert!=null)
+                    cmdUpdateInsert.Dispose();
             }
             SqlUtil.DisconnectSQLServer(ref conBase);
         }
