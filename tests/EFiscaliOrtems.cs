@@ -35,6 +35,8 @@ namespace SetupDatabase.Tests
 				DataGridViewRow row = s.Griglia.Rows.Cast<DataGridViewRow>().Last();
 				Assert.Equal("eFiscali_4", row.Cells["colDatabaseAppl"].Value);
 				Assert.Equal("", row.Cells["colVersion"].Value);
+				s.Cella(row, "colDatabaseAppl", "eFiscali_3"); // qui la colonna Database si vede: il duplicato è rifiutato
+				Assert.Equal("Attenzione: Database applicativo duplicato.", s.Avanti());
 			}
 		}
 

@@ -76,6 +76,7 @@ namespace SetupDatabase.Tests
 				s.FinoADatabaseApp(a);
 				DataGridViewRow row = s.NuovaAzienda("AZ1", "DBAZ1");
 				Assert.Equal("Carica/Aggiorna", row.Cells["colPrecaricaDatiESigip"].Value);
+				s.NuovaAzienda("AZ2", "DBAZ2");
 				Assert.Equal("Installazione completata con successo.", s.Installa());
 				Assert.Equal(100, s.Get<ProgressBar>("prgBarMain").Value);
 				Assert.Equal(100, s.Get<ProgressBar>("prgBar").Value);
@@ -88,7 +89,7 @@ namespace SetupDatabase.Tests
 			Assert.Equal("1", a.Valore("DBAZ1", "select count(1) from Company where CompanyId = 'AZ1'"));
 			Assert.Equal("0", a.Valore("DBAZ1", "select count(1) from ParameterSysStd where ParameterSysId = 'NonEseguito'"));
 
-			// seconda esecuzione: l'azienda è in griglia; gira solo la release nuova
+			// seconda esecuzione: le due aziende sono in griglia; gira solo la release nuova
 			string release = Path.Combine(a.Script, "eSigip/Update/01.02.00.00");
 			Directory.CreateDirectory(release);
 			File.WriteAllText(Path.Combine(release, "01_Nuova.sql"), "CREATE TABLE Nuova (Codice varchar(10))\nGO\nINSERT INTO eSigipVersion (version) VALUES ('01.02.00.00')\n");
@@ -96,7 +97,7 @@ namespace SetupDatabase.Tests
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a);
-				Assert.Equal(1, s.Griglia.Rows.Count);
+				Assert.Equal(2, s.Griglia.Rows.Count);
 				DataGridViewRow row = s.Griglia.Rows[0];
 				Assert.Equal("AZ1", row.Cells["colCodAzienda"].Value);
 				Assert.Equal("01.01.00.00", row.Cells["colVersion"].Value);
@@ -107,6 +108,7 @@ namespace SetupDatabase.Tests
 				Assert.Equal("Installazione completata con successo.", s.Installa());
 			}
 			Assert.Equal("01.02.00.00", a.Valore("DBAZ1", "select max(version) from eSigipVersion"));
+			Assert.Equal("01.02.00.00", a.Valore("DBAZ2", "select max(version) from eSigipVersion"));
 			Assert.Equal("0", a.Valore("DBAZ1", "select count(1) from ParameterSysStd where ParameterSysId = 'ERP'"));
 
 			// uno script che fallisce: esito con errori e log con file ed errore

@@ -177,7 +177,7 @@ namespace SetupDatabase
                                 }
                             }
                             //controllo non si può duplicare il nome del database dopo attualmente nella stessa riga
-                            if (dgvRow.Cells["colDatabaseAppl"].Value != null && row.Cells["colDatabaseAppl"].Value != null &&
+                            if (!rbTipoInstESIGIP.Checked && dgvRow.Cells["colDatabaseAppl"].Value != null && row.Cells["colDatabaseAppl"].Value != null &&
                                 dgvRow.Cells["colDatabaseAppl"].Value.ToString().Trim() == row.Cells["colDatabaseAppl"].Value.ToString().Trim() &&
                                 !string.IsNullOrEmpty(dgvRow.Cells["colDatabaseAppl"].Value.ToString()))
                             {
