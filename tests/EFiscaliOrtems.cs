@@ -169,6 +169,12 @@ namespace SetupDatabase.Tests
 				}
 			}
 			Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\ORTEMS");
+			// senza la chiave di installazione di Ortems 7.40 la conversione non parte e si arriva alla griglia
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, ortems: true);
+				Assert.Equal("Chiave di installazione di Ortems 7.40 non trovata. I database NON potranno essere convertiti.", s.Messaggi.Last());
+			}
 		}
 	}
 }

@@ -646,7 +646,7 @@ namespace SetupDatabase
               	            string pathInstall = GetPathInstallazioneOrtems();
               	            List<string> dbOrtemsConfEnv = null;
               	            
-                           	if (pathInstall != null){
+                           	if (!string.IsNullOrEmpty(pathInstall)){
 								MessageBox.Show ("Procedere convertendo il database degli utenti alla versione 7.4.0.", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 string pathupdb = Path.Combine(pathInstall, "bin\\upddb.exe");
                                 Process.Start(new ProcessStartInfo {FileName = pathupdb, Arguments = null}).WaitForExit();
