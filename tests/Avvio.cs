@@ -59,6 +59,9 @@ namespace SetupDatabase.Tests
 			string output = Processo.Esegui(Path.Combine(Ambiente.Base, "SetupDatabase.Tests.exe"), "-XDEFSETUPTYPE1 -XLOGIN_SRVSRVTEST -XLOGIN_USsa", out codice);
 			Assert.Contains("pagina=pageTipoIntegrazioneESigip esigip=True", output);
 			Assert.Contains("pagina=pageConnectDB server=SRVTEST utente=sa", output);
+			// valore con trattino senza virgolette, parametro ripetuto: vale l'ultimo
+			output = Processo.Esegui(Path.Combine(Ambiente.Base, "SetupDatabase.Tests.exe"), "-XDEFSETUPTYPE1 -XLOGIN_SRVSRV-TEST -XLOGIN_USxx -XLOGIN_USsa", out codice);
+			Assert.Contains("pagina=pageConnectDB server=SRV-TEST utente=sa", output);
 		}
 
 		[Fact]

@@ -868,8 +868,8 @@ namespace SetupDatabase
                         // E' il carattere tag
                         if (tmp.CompareTo("-") == 0 || tmp.CompareTo("/") == 0)
                         {
-                            // Se non sto leggendo una stringa tra virgolette
-                            if (setq == false)
+                            // Se non sto leggendo una stringa tra virgolette né un parametro
+                            if (setq == false && tag == false)
                             {
                                 // Attivo tag
                                 tag = true;
@@ -892,7 +892,7 @@ namespace SetupDatabase
                             if (equal == true)
                             {
                                 // Accodo content su dictionary
-                                parsed.Add(token, string.Empty);
+                                parsed[token] = string.Empty;
                             }
                         }
                         else
