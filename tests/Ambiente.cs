@@ -65,11 +65,11 @@ namespace SetupDatabase.Tests
 			return o;
 		}
 
-		public OleDbConnection Connetti(string db = null)
+		public OleDbConnection Connetti(string db = null, string server = null)
 		{
 			OleDbConnection con = new OleDbConnection();
 			string err = string.Empty;
-			Assert.True(SqlUtil.ConnectSQLServer(ref con, Server, "sa", Password, false, ref err), err);
+			Assert.True(SqlUtil.ConnectSQLServer(ref con, server ?? Server, "sa", Password, false, ref err), err);
 			return db == null ? con : SqlUtil.ChangeDatabase(con, db);
 		}
 
@@ -98,9 +98,9 @@ namespace SetupDatabase.Tests
 		}
 
 		/// <summary>Esegue i batch separati da GO sulla stessa connessione (es. i database di E/ in data/E).</summary>
-		public void Esegui(string db, string sql)
+		public void Esegui(string db, string sql, string server = null)
 		{
-			OleDbConnection con = Connetti(db);
+			OleDbConnection con = Connetti(db, server);
 			string err = string.Empty;
 			SqlUtil.ExtendedScriptSqlError ext = SqlUtil.ExtendedScriptSqlError.NO_EXT_ERROR;
 			foreach (string batch in sql.Replace("{SERVER}", Server).Split(new[] { "\nGO" }, StringSplitOptions.RemoveEmptyEntries))
@@ -156,7 +156,7 @@ namespace SetupDatabase.Tests
 					f.BeginInvoke((Action)(() =>
 					{
 						try { azione(f); }
-						catch (Exception ex) { Errore = ex; f.Close(); }
+						catch (Exception ex) { Errore = ex; f.DialogResult = DialogResult.Cancel; }
 					}));
 				}
 			}

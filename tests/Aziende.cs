@@ -22,12 +22,18 @@ namespace SetupDatabase.Tests
 				Assert.StartsWith("Errore in abilitazione utente unico di database. Motivo:", s.Messaggi.Last());
 			}
 			a.CreaDatabaseE();
+			// un secondo licenziatario con il database di sistema su un altro server
+			Directory.CreateDirectory(Path.Combine(a.Root, "sql", "SRVALTRO"));
+			a.Esegui(null, "CREATE DATABASE eSYS2", "SRVALTRO");
+			a.Esegui("eSYS2", "CREATE TABLE TS_VERSIONE (num_versione varchar(20) NULL)\nGO\nINSERT INTO TS_VERSIONE (num_versione) VALUES ('09.06.00.00')", "SRVALTRO");
+			a.Esegui("eSESSIONI", "INSERT INTO TS_LICENZIATARI (cod_licenziatario, ragione_sociale, nome_server, nome_dbsistema) VALUES ('ALTRO', 'Altro', 'SRVALTRO', 'eSYS2')");
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a, integratoE: true, suDatabaseSys: sys =>
 				{
 					Assert.Equal("eSESSIONI", sys.Get<TextBox>("txtDatabaseESESSIONI").Text);
 					Assert.Equal("LICENZIATARIO_BASE (Server: SRVTEST Sistema: eSYS Ver: 09.05.00.00)", sys.Get<ComboBox>("cmbLicenziatarioE").SelectedItem.ToString());
+					Assert.Equal("ALTRO (Server: SRVALTRO Sistema: eSYS2 Ver: 09.06.00.00)", sys.Get<ComboBox>("cmbLicenziatarioE").Items[1].ToString());
 					Assert.StartsWith("Attenzione, si sta tentando di installare E/Manufacturing integrato ad E/ ", sys.Avanti());
 					Assert.Same(sys.Pagina("pageDatabaseSys"), sys.W.SelectedPage);
 					sys.Clic("btnUteUnico");
@@ -94,6 +100,8 @@ namespace SetupDatabase.Tests
 			}
 			string backup = Path.Combine(a.Temp, "backup");
 			Directory.CreateDirectory(Path.Combine(backup, "sotto"));
+			a.Esegui(null, "ALTER DATABASE DBAZ1 MODIFY FILE (NAME = 'DBAZ1', NEWNAME = 'DBAZ1_dati')\nGO\nALTER DATABASE DBAZ1 MODIFY FILE (NAME = 'DBAZ1_log', NEWNAME = 'DBAZ1_registro')");
+			a.Esegui("ESAFramework", "INSERT INTO FW_Companies (Code, Description, DBName) VALUES ('AZ3', 'Codice già usato', 'DBAZ3')");
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a, integratoE: true);
@@ -127,10 +135,15 @@ namespace SetupDatabase.Tests
 					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ1";
 					Sessione.Esegui(f, "txtCompanyId_Validating", f, convalida);
 					Assert.True(convalida.Cancel);
-					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ2";
+					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ3";
 					Sessione.Campo<TextBox>(f, "txtCompanyDescription").Text = "Copia di AZ1";
-					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ2";
+					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ3";
 					aziendaE.SelectedIndex = 1;
+					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
+					Assert.StartsWith("Errore in fase di duplica azienda ", s.Messaggi.Last());
+					Assert.Contains("FW_Companies", s.Messaggi.Last());
+					Sessione.Campo<TextBox>(f, "txtCompanyId").Text = "AZ2";
+					Sessione.Campo<TextBox>(f, "txtDataBase").Text = "DBAZ2";
 					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
 					Assert.Equal(100, Sessione.Campo<ProgressBar>(f, "prgBar").Value);
 					duplicata = true;
@@ -139,7 +152,19 @@ namespace SetupDatabase.Tests
 				Assert.True(duplicata);
 				Assert.Equal("Procedura di duplicazione terminata con successo", s.Messaggi.Last());
 				Assert.Contains("AZ2", s.Griglia.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["colCodAzienda"].Value));
+
+				// azienda di E/ già collegata: un solo avviso, anche cambiando poi l'azienda di origine
+				int prima = s.Messaggi.Count;
+				s.Dialoghi["frmDuplicationCompany"] = f =>
+				{
+					Sessione.Campo<ComboBox>(f, "cmbCompanyE").SelectedIndex = 1;
+					Sessione.Campo<ComboBox>(f, "cmbOriginCompanyManufact").SelectedIndex = 1;
+					Sessione.Campo<Button>(f, "btnCancel").PerformClick();
+				};
+				s.Clic("btnCompanyCopy");
+				Assert.Equal(new[] { "L'azienda di E/ selezionata è già linkata con un'azienda E/Manufacturing" }, s.Messaggi.Skip(prima));
 			}
+			Assert.Equal("DBAZ2", a.Valore("DBAZ2", "select name from sysfiles where type = 'D'"));
 			Assert.True(File.Exists(Path.Combine(backup, "DATABASE_ORIG.bak")));
 			Assert.Equal("AZ2", a.Valore("DBAZ2", "select CompanyId from Company"));
 			Assert.Equal("AZ02", a.Valore("DBAZ2", "select ValueP from ParameterSysStd where ParameterSysId = 'eCompanyName'"));
@@ -148,6 +173,22 @@ namespace SetupDatabase.Tests
 			Assert.Equal("AZ02", a.Valore("ESAFramework", "select ECompanyCodeLink from FW_Companies where Code = 'AZ2'"));
 			foreach (string tabella in new[] { "FW_ApplicationsCompanies", "FW_SubModuleCompany", "FW_CompanyConfigurations" })
 				Assert.Equal("1", a.Valore("ESAFramework", "select count(1) from " + tabella + " where CompanyCode = 'AZ2'"));
+
+			// aziende registrate ma senza database: nessuna azienda di origine, la duplica la chiede
+			a.Esegui(null, "DROP DATABASE DBAZ1\nGO\nDROP DATABASE DBAZ2");
+			using (Sessione s = new Sessione(a.Opzioni()))
+			{
+				s.FinoADatabaseApp(a, integratoE: true);
+				int n = s.Messaggi.Count;
+				s.Dialoghi["frmDuplicationCompany"] = f =>
+				{
+					Assert.Empty(Voci(Sessione.Campo<ComboBox>(f, "cmbOriginCompanyManufact")));
+					Sessione.Campo<Button>(f, "btnDuplicate").PerformClick();
+					Sessione.Campo<Button>(f, "btnCancel").PerformClick();
+				};
+				s.Clic("btnCompanyCopy");
+				Assert.Equal(new[] { "Non è stato indicato il campo Azienda di origine E/Manufacturing" }, s.Messaggi.Skip(n));
+			}
 		}
 	}
 }

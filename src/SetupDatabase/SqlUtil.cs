@@ -403,10 +403,13 @@ namespace SetupDatabase
             cmd.Connection = con;
             cmd.CommandTimeout = 0;
 
-            TryExecuteNonQuery(cmd, "use " + QuoteName(strDatabase));
-            TryExecuteNonQuery(cmd, "CREATE USER " + QuoteName(strLogin) + " FOR LOGIN " + QuoteName(strLogin));
-            TryExecuteNonQuery(cmd, "ALTER USER " + QuoteName(strLogin) + " WITH DEFAULT_SCHEMA=[dbo]");
-            TryExecuteNonQuery(cmd, "EXEC sp_addrolemember  N'db_owner', N'" + strLogin.Replace("'", "''") + "'");
+            bSuccess = TryExecuteNonQuery(cmd, "use " + QuoteName(strDatabase));
+            if (bSuccess)
+            {
+                TryExecuteNonQuery(cmd, "CREATE USER " + QuoteName(strLogin) + " FOR LOGIN " + QuoteName(strLogin));
+                TryExecuteNonQuery(cmd, "ALTER USER " + QuoteName(strLogin) + " WITH DEFAULT_SCHEMA=[dbo]");
+                bSuccess = TryExecuteNonQuery(cmd, "EXEC sp_addrolemember  N'db_owner', N'" + strLogin.Replace("'", "''") + "'");
+            }
 
             cmd.Dispose();
 
@@ -1173,7 +1176,11 @@ namespace SetupDatabase
             OleDbConnection conBase = new OleDbConnection();
             string err = string.Empty;
 
-            SqlUtil.ConnectSQLServer(ref conBase, server, user, password, bWinAut, ref err);
+            if (!SqlUtil.ConnectSQLServer(ref conBase, server, user, password, bWinAut, ref err))
+            {
+                SqlUtil.DisconnectSQLServer(ref conBase);
+                throw new Exception(err);
+            }
 
             conBase = ChangeDatabase(conBase, strDatabase);
 
@@ -1197,6 +1204,7 @@ namespace SetupDatabase
             }
             catch (Exception ex)
             {
+                SqlUtil.DisconnectSQLServer(ref conBase);
                 throw ex;
             }
             finally
@@ -1236,6 +1244,7 @@ namespace SetupDatabase
             }
             catch (Exception ex)
             {
+                SqlUtil.DisconnectSQLServer(ref conBase);
                 throw ex;
             }
             finally
@@ -1436,7 +1445,7 @@ namespace SetupDatabase
                     cmd.ExecuteNonQuery();
                 }
 
-                errMsg = ex.Errors.ToString();
+                errMsg = ex.Message;
                 return false;
             }
             finally
@@ -1541,12 +1550,12 @@ namespace SetupDatabase
                 
                 for (int i = 0; i < fileNames.Count; i++)
                 {
-                    strQuery += ", move " + SqlUtil.SQLFmt(strOriginDatabase) + " to " + SqlUtil.SQLFmt(dbFile + strNewDatabase + ".mdf");
+                    strQuery += ", move " + SqlUtil.SQLFmt(fileNames[i]) + " to " + SqlUtil.SQLFmt(dbFile + strNewDatabase + (i == 0 ? "" : "_" + i) + ".mdf");
                 }
 
                 for (int i = 0; i < lfileNames.Count; i++)
                 {
-                    strQuery += ", move " + SqlUtil.SQLFmt(strOriginDatabase + "_log") + " to " + SqlUtil.SQLFmt(dbFile + strNewDatabase + "_log.LDF");
+                    strQuery += ", move " + SqlUtil.SQLFmt(lfileNames[i]) + " to " + SqlUtil.SQLFmt(dbFile + strNewDatabase + "_log" + (i == 0 ? "" : "_" + i) + ".LDF");
                 }
                 
                 cmd.Connection = connection;
@@ -1556,13 +1565,13 @@ namespace SetupDatabase
 
                 
                 
-                strQuery = "alter database " + QuoteName(strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(strOriginDatabase) + " , newname = " + SqlUtil.SQLFmt(strNewDatabase) + ")";
+                strQuery = "alter database " + QuoteName(strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(fileNames[0]) + " , newname = " + SqlUtil.SQLFmt(strNewDatabase) + ")";
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQuery;
                 cmd.ExecuteNonQuery();
 
-                strQuery = "alter database " + QuoteName(strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(strOriginDatabase + "_log") + " , newname = " + SqlUtil.SQLFmt(strNewDatabase + "_log") + ")";
+                strQuery = "alter database " + QuoteName(strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(lfileNames[0]) + " , newname = " + SqlUtil.SQLFmt(strNewDatabase + "_log") + ")";
                 cmd.Connection = connection;
                 cmd.CommandTimeout = 0;
                 cmd.CommandText = strQuery;
@@ -1614,12 +1623,12 @@ namespace SetupDatabase
 
                     for (int i = 0; i < fileNames.Count; i++)
                     {
-                        strQuery += ", move " + SqlUtil.SQLFmt(envDbOrtems) + " to " + SqlUtil.SQLFmt(dbFile + "ENV" + strNewDatabase + ".mdf");
+                        strQuery += ", move " + SqlUtil.SQLFmt(fileNames[i]) + " to " + SqlUtil.SQLFmt(dbFile + "ENV" + strNewDatabase + (i == 0 ? "" : "_" + i) + ".mdf");
                     }
 
                     for (int i = 0; i < lfileNames.Count; i++)
                     {
-                        strQuery += ", move " + SqlUtil.SQLFmt(envDbOrtems + "_log") + " to " + SqlUtil.SQLFmt(dbFile + "ENV" + strNewDatabase + "_log.LDF");
+                        strQuery += ", move " + SqlUtil.SQLFmt(lfileNames[i]) + " to " + SqlUtil.SQLFmt(dbFile + "ENV" + strNewDatabase + "_log" + (i == 0 ? "" : "_" + i) + ".LDF");
                     }
 
                     cmd.Connection = connection;
@@ -1628,13 +1637,13 @@ namespace SetupDatabase
                     cmd.ExecuteNonQuery();
 
 
-                    strQuery = "alter database " + QuoteName("ENV" + strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(envDbOrtems) + " , newname = " + SqlUtil.SQLFmt("ENV" + strNewDatabase) + ")";
+                    strQuery = "alter database " + QuoteName("ENV" + strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(fileNames[0]) + " , newname = " + SqlUtil.SQLFmt("ENV" + strNewDatabase) + ")";
                     cmd.Connection = connection;
                     cmd.CommandTimeout = 0;
                     cmd.CommandText = strQuery;
                     cmd.ExecuteNonQuery();
 
-                    strQuery = "alter database " + QuoteName("ENV" + strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(envDbOrtems + "_log") + " , newname = " + SqlUtil.SQLFmt("ENV" + strNewDatabase + "_log") + ")";
+                    strQuery = "alter database " + QuoteName("ENV" + strNewDatabase) + " modify file ( name = " + SqlUtil.SQLFmt(lfileNames[0]) + " , newname = " + SqlUtil.SQLFmt("ENV" + strNewDatabase + "_log") + ")";
                     cmd.Connection = connection;
                     cmd.CommandTimeout = 0;
                     cmd.CommandText = strQuery;

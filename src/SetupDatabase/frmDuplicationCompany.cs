@@ -59,7 +59,7 @@ namespace SetupDatabase
             string companyEDb = string.Empty;
 
             //Selezione codice azienda E/Manufacturing
-            string companyDBManufactOriginId = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyDBManufactId;
+            string companyDBManufactOriginId = (this.cmbOriginCompanyManufact.SelectedItem as frmDuplicationCompany.ComboItemCompany)?.companyDBManufactId;
             
             //Inserimento nuova azienda E/Manufacturing
             string companyDBManufactId = this.txtDataBase.Text;
@@ -67,7 +67,7 @@ namespace SetupDatabase
             string companyDescription = this.txtCompanyDescription.Text;
 
             //Selezione  azienda Di E/
-            string companyManufactOriginId = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyManufactId;
+            string companyManufactOriginId = (this.cmbOriginCompanyManufact.SelectedItem as frmDuplicationCompany.ComboItemCompany)?.companyManufactId;
             if (this.cmbCompanyE.SelectedItem != null && this.cmbCompanyE.SelectedItem.ToString() != "")
             {
                 companyEId = ((frmDuplicationCompany.ComboItemCompanyE)this.cmbCompanyE.SelectedItem).companyEId;
@@ -75,6 +75,11 @@ namespace SetupDatabase
             }
             string message = string.Empty;
 
+            if (string.IsNullOrEmpty(companyManufactOriginId))
+            {
+                MessageBox.Show("Non è stato indicato il campo Azienda di origine E/Manufacturing", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             if (string.IsNullOrEmpty(this.txtCompanyId.Text))
             {
                 MessageBox.Show("Non è stato indicato il campo Codice azienda", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -196,8 +201,11 @@ namespace SetupDatabase
                         }
                     }
                     //Impostare un defaults
-                    cmbOriginCompanyManufact.SelectedIndex = 0;
-                    companyESelected = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyE;
+                    if (cmbOriginCompanyManufact.Items.Count > 0)
+                    {
+                        cmbOriginCompanyManufact.SelectedIndex = 0;
+                        companyESelected = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyE;
+                    }
                 }
                 else
                 {
@@ -357,8 +365,8 @@ namespace SetupDatabase
         #region Events
         private void cmbOriginCompanyManufact_SelectedIndexChanged(object sender, EventArgs e)
         {
-            this.txtOriginCompanyE.Text = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyE;
-            companyESelected = ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyE;
+            this.txtOriginCompanyE.Text = (this.cmbOriginCompanyManufact.SelectedItem as frmDuplicationCompany.ComboItemCompany)?.companyE;
+            companyESelected = (this.cmbOriginCompanyManufact.SelectedItem as frmDuplicationCompany.ComboItemCompany)?.companyE;
             GetECompanies();
         }
 
@@ -383,7 +391,7 @@ namespace SetupDatabase
 
         private void txtCompanyId_Validating(object sender, CancelEventArgs e)
         {
-            if (!string.IsNullOrEmpty(this.txtCompanyId.Text) && this.txtCompanyId.Text == ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyManufactId)
+            if (!string.IsNullOrEmpty(this.txtCompanyId.Text) && this.txtCompanyId.Text == (this.cmbOriginCompanyManufact.SelectedItem as frmDuplicationCompany.ComboItemCompany)?.companyManufactId)
             {
                 MessageBox.Show("Il Codice azienda impostato non può essere uguale all'Azienda di origine E/Manufacturing", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 e.Cancel = true;
@@ -392,7 +400,7 @@ namespace SetupDatabase
 
         private void txtDataBase_Validating(object sender, CancelEventArgs e)
         {
-            if (!string.IsNullOrEmpty(this.txtDataBase.Text) && this.txtDataBase.Text == ((frmDuplicationCompany.ComboItemCompany)this.cmbOriginCompanyManufact.SelectedItem).companyDBManufactId)
+            if (!string.IsNullOrEmpty(this.txtDataBase.Text) && this.txtDataBase.Text == (this.cmbOriginCompanyManufact.SelectedItem as frmDuplicationCompany.ComboItemCompany)?.companyDBManufactId)
             {
                 MessageBox.Show("Il Database impostato non può essere uguale a quello all'Azienda di origine E/Manufacturing", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 e.Cancel = true;
@@ -435,6 +443,7 @@ namespace SetupDatabase
             frmTreeView frm = new frmTreeView(this.connection);
             frm.ShowDialog();
             this.txtPathTemp.Text = frm.retNodeDir;
+            frm.Dispose();
         }
 
         #region Class

@@ -23,6 +23,9 @@ namespace SetupDatabase
 			this.strCurrentDatabaseAppl = string.Empty;
 			this.strCurrentTipoDatabaseAppl = string.Empty;
 			this.strESigipMenu = string.Empty;
+			this.strCurrentCodCompany = string.Empty;
+			this.strCurrentDescrCompany = string.Empty;
+			this.strDatabaseCompany = string.Empty;
 			if (row.Cells["colCodAppl"].Value != null)
 				this.strCurrentCodAppl = row.Cells["colCodAppl"].Value.ToString();
 			if (row.Cells["colDescrAppl"].Value != null)
@@ -144,7 +147,7 @@ namespace SetupDatabase
 
 							if (bExistESYSDB)
 							{
-								string strDBVersion = SqlUtil.GetDatabaseVersion(this.strCurrentServer, strCurrentDatabaseESYS, Program.TipoDatabase.eSYS, Options);
+								string strDBVersion = SqlUtil.GetDatabaseVersion(strCurrentServer, strCurrentDatabaseESYS, Program.TipoDatabase.eSYS, Options);
 
 								if (strDBVersion.Length == 0)
 									strDBVersion = "?";

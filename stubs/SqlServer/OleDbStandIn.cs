@@ -278,8 +278,6 @@ namespace System.Data.OleDb
         readonly List<OleDbError> errors;
         internal OleDbErrorCollection(params OleDbError[] errors) { this.errors = errors.ToList(); }
         public IEnumerator GetEnumerator() { return errors.GetEnumerator(); }
-        /// <summary>Unlike the real collection, says what failed: the messages of its errors.</summary>
-        public override string ToString() { return string.Join(Environment.NewLine, errors.Select(e => e.Message)); }
     }
 
     public sealed class OleDbException : DbException

@@ -317,6 +317,13 @@ namespace System.Data.OleDb
             bool replace = r.Options.Any(o => o.OptionKind == RestoreOptionKind.Replace);
             if (target != null && !replace) throw Err("Database '" + name + "' already exists. Use WITH REPLACE to overwrite it.\r\nRESTORE DATABASE is terminating abnormally.");
             if (target != null && target == mainPath) throw Err("Exclusive access could not be obtained because the database is in use.\r\nRESTORE DATABASE is terminating abnormally.");
+            using (SqliteConnection c = StandInStore.Connect(file))
+            {
+                List<object[]> files = StandInStore.Query(c, "SELECT name FROM sysfiles").Rows;
+                foreach (MoveRestoreOption m in r.Options.OfType<MoveRestoreOption>())
+                    if (!files.Any(x => Eq((string)x[0], Lit(m.LogicalFileName))))
+                        throw Err("Logical file '" + Lit(m.LogicalFileName) + "' is not part of database '" + name + "'. Use RESTORE FILELISTONLY to list the logical file names.\r\nRESTORE DATABASE is terminating abnormally.");
+            }
             if (target != null) { Detach(StandInStore.DbName(target)); File.Delete(target); }
             else target = Path.Combine(Server, name + ".mdf");
             File.Copy(file, target, true);
