@@ -71,6 +71,7 @@ namespace SetupDatabase.Tests
 		public void Installazione_nuova_azienda_poi_aggiornamento_solo_della_nuova_release_poi_errore_nel_log()
 		{
 			Ambiente a = new Ambiente();
+			File.WriteAllText(Path.Combine(a.Script, "eSigip/Data/00_Salta.sql"), "IF '{COD_COMPANY}' = 'AZ2' RAISERROR('{ERR_SKIP_DATABASE}',16,1)\n");
 			using (Sessione s = new Sessione(a.Opzioni()))
 			{
 				s.FinoADatabaseApp(a);
@@ -87,6 +88,7 @@ namespace SetupDatabase.Tests
 			Assert.Equal("DBAZ1", a.Valore("ESAFramework", "select DBName from FW_Companies where Code = 'AZ1'"));
 			Assert.Equal("1", a.Valore("ESAFramework", "select count(1) from FW_ApplicationsCompanies where ApplicationCode = 'eSigip' and CompanyCode = 'AZ1'"));
 			Assert.Equal("1", a.Valore("DBAZ1", "select count(1) from Company where CompanyId = 'AZ1'"));
+			Assert.Equal("0", a.Valore("DBAZ2", "select count(1) from Company where CompanyId = 'AZ2'")); // dati di AZ2 saltati dallo script
 			Assert.Equal("0", a.Valore("DBAZ1", "select count(1) from ParameterSysStd where ParameterSysId = 'NonEseguito'"));
 
 			// seconda esecuzione: le due aziende sono in griglia; gira solo la release nuova

@@ -655,6 +655,7 @@ namespace SetupDatabase
                             }
                         }
                     }
+                    SqlUtil.DisconnectSQLServer(ref conn);
 
                     // popolare il file di configurazione
                     PopolaOrtemsIni(this.strCurrentDatabaseESAFramework);

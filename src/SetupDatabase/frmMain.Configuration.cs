@@ -200,10 +200,12 @@ namespace SetupDatabase
 				sw.WriteLine("Chiamata a BelriVel.eSigip.ConfigAdmin con i parametri: ");
 				sw.WriteLine(Regex.Replace(strArg.ToString(), "(password\\w*=\"\")[^\"]*(\"\")", "$1***$2", RegexOptions.IgnoreCase));
 				process.Start();
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				MessageBox.Show("Attenzione. Non è stato trovato il programma " + strFileProgram);
+				MessageBox.Show(ex is System.ComponentModel.Win32Exception ? "Attenzione. Non è stato trovato il programma " + strFileProgram : "Attenzione. Errore nell'avvio del programma " + strFileProgram + ":\r\n" + ex.Message);
 			}
 			finally
 			{
@@ -307,6 +309,11 @@ namespace SetupDatabase
 			{
 				MessageBox.Show("Errore in ricerca applicazioni installate: " + e.Message, Program.MESSAGE_CAPTION, MessageBoxButtons.OK);
 			}
+			finally
+			{
+				if (rd != null)
+					rd.Close();
+			}
 			return retValue;
 		}
 
@@ -346,6 +353,11 @@ namespace SetupDatabase
 			{
 				MessageBox.Show("Errore in ricerca applicazioni installate: " + e.Message, Program.MESSAGE_CAPTION, MessageBoxButtons.OK);
 			}
+			finally
+			{
+				if (rd != null)
+					rd.Close();
+			}
 			return retValue;
 		}
 
@@ -373,6 +385,8 @@ namespace SetupDatabase
 			{
 				MessageBox.Show("Funzione duplica azienda non utilizzabile avendo impostato precedentemente \r\nla creazione di nuovo ESAFramework - ESASession", Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
+			SqlUtil.DisconnectSQLServer(ref conn);
+			System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 		}
 		#endregion
 

@@ -353,7 +353,7 @@ namespace SetupDatabase
 			Array.Sort(strFiles, StringComparer.OrdinalIgnoreCase);
 			foreach (string strFile in strFiles)
 			{
-				if (!ExecuteFileScriptSQL(con, strDatabase, strFile, ref extError))
+				if (!ExecuteFileScriptSQL(con, strDatabase, strFile, ref extError) || extError == SqlUtil.ExtendedScriptSqlError.ERR_SKIP_DATABASE)
 					break;
 			}
 			SqlUtil.DisconnectSQLServer(ref con);

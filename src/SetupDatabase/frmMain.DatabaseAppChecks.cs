@@ -28,13 +28,14 @@ namespace SetupDatabase
             string strErr = string.Empty;
 
             InitErrorLog(DB_ESESSIONI);
-            if (!SqlUtil.ExecCommand(con, DB_ESESSIONI, Options, true, strInsertFlagUtenteUnicoDB, ref strErr, true, ref ExtErr))
+            bool bInserito = SqlUtil.ExecCommand(con, DB_ESESSIONI, Options, true, strInsertFlagUtenteUnicoDB, ref strErr, true, ref ExtErr);
+            if (!bInserito)
             {
                 WriteErrorLog("DATABASE: " + DB_ESESSIONI + " SCRIPT InsertFlagUtenteUnicoDB: ", strInsertFlagUtenteUnicoDB + "\r\n" + "ERRORE:\r\n" + strErr + "\r\n++--++--++--++--++--++--++\r\n");
                 bErroreSQL = true;
             }
 
-            if (bErroreSQL)
+            if (!bInserito)
             {
                 MessageBox.Show("Errore inserimento flag utente unico db su e/: :\r\n" + strErr, Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -82,6 +83,7 @@ namespace SetupDatabase
                 
                 if (!bOK)
                 {
+                    SqlUtil.DisconnectSQLServer(ref con);
                     e.Cancel = true;
                     return;
                 }
@@ -93,6 +95,7 @@ namespace SetupDatabase
                 MessageBox.Show("Impossibile legare più di un'azienda al web service",
                                                  Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 Cursor.Current = Cursors.Default;
+                SqlUtil.DisconnectSQLServer(ref con);
                 e.Cancel = true;
                 return;
             }
@@ -103,6 +106,7 @@ namespace SetupDatabase
                 MessageBox.Show("Scegliere solo un'azienda per il servizio di background",
                                                 Program.MESSAGE_CAPTION, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 Cursor.Current = Cursors.Default;
+                SqlUtil.DisconnectSQLServer(ref con);
                 e.Cancel = true;
                 return;
             }

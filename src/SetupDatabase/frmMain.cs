@@ -405,11 +405,11 @@ namespace SetupDatabase {
 			BindingList<KeyValuePair<string, string>> source = new BindingList<KeyValuePair<string, string>>();
 			source.Add(new KeyValuePair<string, string>("eSigip", "E/Manufacturing"));
 			source.Add(new KeyValuePair<string, string>("eFiscali", "e/Fiscali"));
-			colTipoDB.DataSource = source;
-			colTipoDB.ValueMember = "Key";
-			colTipoDB.DisplayMember = "Value";
-			foreach (object o in source) {
-				if (o.ToString().CompareTo(strValue) != 0) {
+			cbCol.DataSource = source;
+			cbCol.ValueMember = "Key";
+			cbCol.DisplayMember = "Value";
+			foreach (KeyValuePair<string, string> o in source) {
+				if (o.Key.CompareTo(strValue) == 0) {
 					cell.Value = strValue;
 					break;
 				}
