@@ -32,6 +32,10 @@ namespace SetupDatabase.Tests
 			Assert.Equal(0, codice);
 			foreach (string opzione in new[] { "-HELP", "-PARFILE", "-XPATHSCRIPT", "-XLOGIN_SRV", "-XLOGIN_US", "-XDEFSETUPTYPE" })
 				Assert.Contains(opzione, output);
+			// due caratteri di tag prima del nome
+			output = Processo.Esegui(Path.Combine(Ambiente.Base, "SetupDatabase.exe"), "--Help", out codice, true);
+			Assert.Equal(0, codice);
+			Assert.Contains("Uso: SetupDatabase", output);
 		}
 
 		static void LeggiPercorsoScript()

@@ -868,8 +868,8 @@ namespace SetupDatabase
                         // E' il carattere tag
                         if (tmp.CompareTo("-") == 0 || tmp.CompareTo("/") == 0)
                         {
-                            // Se non sto leggendo una stringa tra virgolette né un parametro
-                            if (setq == false && tag == false)
+                            // Se non sto leggendo una stringa tra virgolette né il nome o il valore di un parametro
+                            if (setq == false && (tag == false || check.Length == 0))
                             {
                                 // Attivo tag
                                 tag = true;
